@@ -1,0 +1,143 @@
+using Autodesk.Revit.DB;
+
+using ProductSettings;
+
+using RvtARVR.Converter;
+
+using RvtARVR.Converter.Abstractions;
+using RvtARVR.Converter.Internal;
+
+using RvtARVR_Converter;
+
+using RvtARVR_Converter_16_17;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+using VMModelContainer;
+
+using ViewCameras;
+
+namespace ViewImageExport
+{
+    /// <summary>
+    /// Holds the camera list filled by BuildCameras and exposes a static export of printable 2D
+    /// views to PNG.
+    /// </summary>
+    internal class ViewImageExporter
+    {
+        public List<BaseCamera> Cameras;
+
+        public ViewImageExporter()
+        {
+            Cameras = new List<BaseCamera>();
+        }
+
+        public void BuildCameras(List<View3D> views3D, Document document, BoundingBox bounds)
+        {
+            ViewCamera builder = new ViewCamera();
+            builder.BuildFor(views3D, document, bounds, Cameras);
+        }
+
+        /// <summary>
+        /// Returns the new temp folder path, or null when the folder cannot be created; export
+        /// failures for single views are swallowed, so the folder may be empty.
+        /// </summary>
+        public static string ExportViews(Object document)
+        {
+            using(Transaction t = new Transaction((Document) document))
+            {
+                string fileName = Path.ChangeExtension("", ".png");
+
+                // Used when the configured quality is missing or not an integer, since any parse
+                // failure falls back to this value.
+                int resolution = 512;
+                try
+                {
+                    resolution = int.Parse(CommonSettings.getSettings.Pdf2DViewQuality);
+                }
+                catch
+                {
+
+                }
+
+                string filePath = "";
+                DirectoryInfo directory = null;
+
+                try
+                {
+
+                    // A fresh GUID-named folder per call keeps exports from separate runs apart.
+                    string tmpDir = Path.GetTempPath();
+                    directory = Directory.CreateDirectory(Path.Combine(tmpDir, Guid.NewGuid().ToString()));
+                    filePath = Path.Combine(directory.FullName, fileName);
+                }
+                catch (IOException)
+                {
+                    return null;
+                }
+
+                IList<ElementId> viewIds = new List<ElementId>();
+                // 3D views are excluded because they become cameras instead of images.
+                List<View> views =
+                    new List<View>(from View v in new FilteredElementCollector((Document) document).OfClass(typeof(View))
+                                   where v.CanBePrinted && !v.IsTemplate && !(v is View3D)
+                                   select v);
+
+                ImageExportOptions options = new ImageExportOptions();
+                options.FilePath = filePath;
+                options.PixelSize = resolution;
+                options.FitDirection = FitDirectionType.Horizontal;
+                options.HLRandWFViewsFileType = ImageFileType.PNG;
+                options.ImageResolution = ImageResolution.DPI_600;
+                options.ShouldCreateWebSite = false;
+
+                ImageExportOptions exportOptions = options;
+
+                foreach (View view in views)
+                {
+                    viewIds.Add(view.Id);
+                    // Always true right after the Add, so each view is exported alone as a set of
+                    // one.
+                    if (viewIds.Count > 0)
+                    {
+                        exportOptions.SetViewsAndSheets(viewIds);
+                        // Cleared so the next iteration sends only its own view.
+                        viewIds.Clear();
+                        exportOptions.ExportRange = ExportRange.SetOfViews;
+                    }
+                    else
+                    {
+                        exportOptions.ExportRange = ExportRange.CurrentView;
+                    }
+
+                    exportOptions.ZoomType = ZoomFitType.FitToPage;
+
+                    exportOptions.ViewName = view.Name;
+                    if (ImageExportOptions.IsValidFileName(filePath))
+                    {
+
+                        try
+                        {
+                            ((Document) document).ExportImage(exportOptions);
+                        }
+                        catch
+                        {
+
+                        }
+                    }
+
+
+                }
+
+                if (directory != null)
+                {
+                    return (directory.FullName);
+                }
+                return "";
+            }
+        }
+    }
+}

@@ -1,0 +1,603 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Visual;
+using Autodesk.Revit.UI;
+using AssetScanner;
+using MaterialModel;
+using ProductSettings;
+using Revit_Common;
+using VMModelContainer;
+using Environment = System.Environment;
+using Image = System.Drawing.Image;
+using Point3D = System.Windows.Media.Media3D.Point3D;
+
+namespace RevitExport
+{
+    internal partial class ExportContextCollector : IExportContext
+    {
+        private UIDocument uiDocument;
+        private Document document;
+        private Options geometryOptions;
+        private bool hasSelection;
+        private List<ElementId> selectedElementIds;
+        private List<View3D>           views;
+        private string                 filePath;
+        private ElementId              currentElementId;
+        private Stack<Transform>       transformStack;
+        private Stack<Document>        documentStack;
+        private string                 materialName;
+        private AssetPathCollector assetCollector;
+        private Dictionary<Tuple<Document, ElementId>, IMaterialInfo> materialCache;
+        private bool isProcessing;
+        private BoundingBox            boundingBox;
+        private string fileName;
+        private RevTree revTree;
+        private List<string> names;
+        private VMPart currentPart;
+        private VMMaterial currentMaterial;
+        private List<VMMaterial> materials;
+
+        public bool IsCanceled()
+        {
+            return false;
+        }
+
+        public List<VMMaterial> Materials
+        {
+            get
+            {
+                return materials;
+            }
+        }
+
+        /// <summary>
+        /// The bounding box is handed back through the ref parameter, next to the returned tree.
+        /// </summary>
+        public RevTree GetRevTree(ref BoundingBox box)
+        {
+            box = boundingBox;
+            return revTree;
+        }
+
+        public ExportContextCollector(ExternalCommandData commandData, string path)
+        {
+            filePath = string.Empty;
+            transformStack = new Stack<Transform>();
+            documentStack = new Stack<Document>();
+            materialCache = new Dictionary<Tuple<Document, ElementId>, IMaterialInfo>();
+            isProcessing = true;
+            boundingBox = new BoundingBox();
+            names = new List<string>();
+            revTree = new RevTree();
+            fileName = string.Empty;
+            try
+            {
+                document = commandData.Application.ActiveUIDocument.Document;
+                uiDocument = commandData.Application.ActiveUIDocument;
+                geometryOptions = commandData.Application.Application.Create.NewGeometryOptions();
+                filePath = path;
+                assetCollector = new AssetPathCollector();
+                selectedElementIds = new List<ElementId>();
+                materials = new List<VMMaterial>();
+                openVolumeProperty.CalculateVolumeArea2(document, true);
+            }
+            catch
+            {
+            }
+        }
+
+        public bool Start()
+        {
+            try
+            {
+                string desktopPath = Environment.GetFolderPath(Environment.SpecialFolder.CommonDesktopDirectory);
+                DirectoryInfo directoryInfo = new DirectoryInfo(desktopPath);
+                DirectoryInfo parent = directoryInfo.Parent;
+                _ = parent.FullName;
+                // The selection is read once per export. Elements selected later are not picked
+                // up.
+                if (uiDocument.Selection.GetElementIds().Count > 0)
+                {
+                    selectedElementIds.AddRange(uiDocument.Selection.GetElementIds());
+                    hasSelection = true;
+                }
+                string name = Path.GetFileNameWithoutExtension(filePath);
+                // '#' is replaced with "[dz]" here and in material names, so every name the writer
+                // receives follows the same substitution.
+                fileName = name.Contains("#") ? name.Replace("#", "[dz]") : name;
+                transformStack.Clear();
+                // The base identity keeps Peek valid for top-level elements and lets nested
+                // transforms be composed by multiplication.
+                transformStack.Push(Transform.Identity);
+                documentStack.Clear();
+                // The host document sits at the bottom of the stack. Links push their own
+                // documents above it.
+                documentStack.Push(document);
+                assetCollector.CollectFromDocument(document);
+            }
+            catch
+            {
+            }
+            return true;
+        }
+
+        public void Finish()
+        {
+            try
+            {
+                // Only the flag is cleared; the selected id list still holds the ids from Start.
+                hasSelection = false;
+            }
+            catch
+            {
+            }
+        }
+
+        public RenderNodeAction OnViewBegin(ViewNode node)
+        {
+            // Only levels 0 to 15 are accepted from the settings. Any other value, including the
+            // -1 default, falls back to 8.
+            if (CommonSettings.getSettings.lod > -1 && CommonSettings.getSettings.lod < 16)
+            {
+                node.LevelOfDetail = CommonSettings.getSettings.lod;
+            }
+            else
+            {
+                node.LevelOfDetail = 8;
+            }
+            return RenderNodeAction.Proceed;
+        }
+
+        public RenderNodeAction OnElementBegin(ElementId elementId)
+        {
+            try
+            {
+                // With a selection, only the selected ids are processed. Without one, isProcessing
+                // stays true, because OnElementEnd resets it to true after every element.
+                if (hasSelection)
+                {
+                    if (!selectedElementIds.Contains(elementId))
+                    {
+                        isProcessing = false;
+                    }
+                    else
+                    {
+                        isProcessing = true;
+                    }
+                }
+                if (isProcessing)
+                {
+                    currentElementId = elementId;
+                    Element element = documentStack.Peek().GetElement(currentElementId);
+                    currentPart = new VMPart(element.Name);
+                    if (CommonSettings.getSettings.PropertyToPDF)
+                    {
+                        RvtProperty property = new RvtProperty();
+                        currentPart.PropertyList = property.GetProperties(element, null);
+                    }
+                }
+            }
+            catch
+            {
+            }
+            return RenderNodeAction.Proceed;
+        }
+
+        public void OnElementEnd(ElementId elementId)
+        {
+            // Elements that produced no faces are not added to the tree. Elements without a
+            // category or category name go under the "Empty" key.
+            if (isProcessing && currentPart.faceList.Count > 0)
+            {
+                List<VMPart> value;
+                string key;
+                Element element = documentStack.Peek().GetElement(elementId);
+                if (element.Category != null && !string.IsNullOrEmpty(element.Category.Name))
+                {
+                    key = element.Category.Name;
+                }
+                else
+                {
+                    key = "Empty";
+                }
+
+                // Parts are grouped by category name. The first part in a category creates the
+                // list, and later parts append to it.
+                if (revTree.rTree.ContainsKey(key))
+                {
+                    revTree.rTree.TryGetValue(key, out value);
+                    value.Add(currentPart);
+                }
+                else
+                {
+                    value = new List<VMPart>();
+                    value.Add(currentPart);
+                    revTree.rTree.Add(key, value);
+                }
+            }
+            // The flag is reset here so that a skipped element does not carry its state into the
+            // next element.
+            isProcessing = true;
+        }
+
+        public RenderNodeAction OnInstanceBegin(InstanceNode node)
+        {
+            try
+            {
+                // A transform is pushed only when it is not the identity. OnInstanceEnd tests the
+                // same condition and pops only then, so the two checks must stay identical or the
+                // stack gets out of step.
+                if (isProcessing && !node.GetTransform().IsIdentity)
+                {
+                    transformStack.Push(transformStack.Peek().Multiply(node.GetTransform()));
+                }
+            }
+            catch
+            {
+            }
+            return RenderNodeAction.Proceed;
+        }
+
+        public void OnInstanceEnd(InstanceNode node)
+        {
+            try
+            {
+                // This must mirror the push condition in OnInstanceBegin. Popping for an identity
+                // transform would remove the parent's transform, or even the base identity.
+                if (isProcessing && !node.GetTransform().IsIdentity)
+                {
+                    transformStack.Pop();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        public void OnMaterial(MaterialNode node)
+        {
+            try
+            {
+                if (isProcessing)
+                {
+                    double num;
+                    VMColor vMColor;
+                    IMaterialInfo value = null;
+                    // The cache key pairs the current document with the material id, because a
+                    // linked document can use the same ElementId for a different material.
+                    Tuple<Document, ElementId> key = new Tuple<Document, ElementId>(documentStack.Peek(), node.MaterialId);
+                    if (!materialCache.ContainsKey(key))
+                    {
+                        value = CreateMaterialInfo(key);
+                        materialName = value.uav8IEQab().Replace("#", "[dz]");
+                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TiPYMrRX5w()))
+                        {
+                            // The texture file is read and stored as bytes once, when the material
+                            // is first seen. Later uses come from the cache.
+                            Image image = Image.FromFile(value.TiPYMrRX5w());
+                            value.W8BYsrIBHx(ImageToBytes(image));
+                            // The extension check is done in lower case. Only ".jpg" is tagged
+                            // jpg; any other extension, including ".jpeg", is tagged png.
+                            string text = Path.GetExtension(value.TiPYMrRX5w()).ToLower();
+                            if (text == ".jpg")
+                            {
+                                value.qbyY5p2NVV("jpg");
+                            }
+                            else
+                            {
+                                value.qbyY5p2NVV("png");
+                            }
+                        }
+                        materialCache.Add(key, value);
+                        currentMaterial = new VMMaterial();
+                        currentMaterial.Name = materialName;
+                    }
+                    else
+                    {
+                        materialCache.TryGetValue(key, out value);
+                        materialName = value.uav8IEQab().Replace("#", "[dz]");
+                        currentMaterial = new VMMaterial();
+                        currentMaterial.Name = materialName;
+                        currentMaterial.TexturePath = value.TiPYMrRX5w();
+                    }
+                    // Worked example for the alpha: a value of 0 from rr2VDUkIQ gives 1.0, fully
+                    // opaque. A value of 51 gives 1 - 51/255 = 0.8, and because it is above zero
+                    // this is then divided by 4, giving 0.2. So any non-zero value drops the alpha
+                    // to at most 0.25.
+                    num = 1.0 - value.rr2VDUkIQ() / 255.0;
+                    if (value.rr2VDUkIQ() > 0.0)
+                    {
+                        num /= 4.0;
+                    }
+                    vMColor = new VMColor(value.XmJIZlGq5().Red / 255f, value.XmJIZlGq5().Green / 255f, value.XmJIZlGq5().Blue / 255f, (float)num);
+                    currentMaterial.DiffuseColor = vMColor;
+                    // Texture data is attached on every call, both for new and for cached
+                    // materials, but only when textures are turned on and a path exists.
+                    if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TiPYMrRX5w()))
+                    {
+                        currentMaterial.TexturePath = value.TiPYMrRX5w();
+                        currentMaterial.TextureImageArr = value.pqlYTLPwjW();
+                        currentMaterial.TextureImageType = value.kCtY6IfeYv();
+                    }
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        private IMaterialInfo CreateMaterialInfo(Tuple<Document, ElementId> key)
+        {
+            Document item = key.Item1;
+            ElementId item2 = key.Item2;
+            IMaterialInfo materialInfo = new IMaterialInfo();
+            switch (item.GetElement(item2))
+            {
+                // Ids that are not a valid Material return an info object with no values set.
+                case Material material when material.IsValidObject:
+                    materialInfo.odU98qveG(material.Name);
+                    if (material.Color.IsValid)
+                    {
+                        materialInfo.lfXZ4WZby(new Color(material.Color.Red, material.Color.Green, material.Color.Blue));
+                    }
+                    materialInfo.l37Y3PZV9A(material.Shininess);
+                    materialInfo.ybkvMZ53W(material.Transparency);
+                    // The appearance asset is read only when textures are turned on, because it is
+                    // used only to collect texture paths.
+                    if (CommonSettings.getSettings.Texture && material.AppearanceAssetId != ElementId.InvalidElementId)
+                    {
+                        Asset asset = (item.GetElement(material.AppearanceAssetId) as AppearanceAssetElement).GetRenderingAsset();
+                        assetCollector.jIfY9ekJUU(materialInfo, asset);
+                    }
+                    break;
+            }
+            return materialInfo;
+        }
+
+        public void OnPolymesh(PolymeshTopology polymesh)
+        {
+            try
+            {
+                if (!isProcessing)
+                {
+                    return;
+                }
+                documentStack.Peek().GetElement(currentElementId);
+                if (polymesh.NumberOfFacets <= 0)
+                {
+                    return;
+                }
+                bool flag = false;
+                if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(currentMaterial.TexturePath))
+                {
+                    flag = true;
+                }
+                VMFace vMFace = new VMFace();
+                int accuracy = CommonSettings.getSettings.Accuracy;
+                foreach (XYZ point in polymesh.GetPoints())
+                {
+                    // Points are mapped into model space through the top of the transform stack.
+                    // For the identity transform the original point is used as is.
+                    XYZ xYZ = transformStack.Peek().IsIdentity ? point : transformStack.Peek().OfPoint(point);
+                    if (xYZ != null)
+                    {
+                        vMFace.vertices.Add(new Point3D((float)Math.Round(xYZ.X, accuracy), (float)Math.Round(xYZ.Y, accuracy), (float)Math.Round(xYZ.Z, accuracy)));
+                    }
+                }
+                // This is else-if: a textured face gets UVs but never normals, even when normals
+                // are turned on.
+                if (flag)
+                {
+                    IEnumerator<UV> enumerator2 = polymesh.GetUVs().GetEnumerator();
+                    try
+                    {
+                        while (enumerator2.MoveNext())
+                        {
+                            UV uv = enumerator2.Current;
+                            vMFace.uvList.Add(new VMUVPoint((float)Math.Round(uv.U, accuracy), (float)Math.Round(uv.V, accuracy)));
+                        }
+                    }
+                    finally
+                    {
+                        if (enumerator2 != null)
+                        {
+                            enumerator2.Dispose();
+                        }
+                    }
+                }
+                else if (CommonSettings.getSettings.Normals)
+                {
+                    // The helper that is chosen decides how many normals the face receives, so the
+                    // counts depend on that helper as written, not on what the enum name suggests.
+                    if (polymesh.DistributionOfNormals == DistributionOfNormals.AtEachPoint)
+                    {
+                        AddPerFaceNormals(polymesh, ref vMFace, accuracy);
+                    }
+                    else if (polymesh.DistributionOfNormals == DistributionOfNormals.OnEachFacet)
+                    {
+                        AddPerPointNormals(polymesh, ref vMFace, accuracy);
+                    }
+                    else if (polymesh.DistributionOfNormals == DistributionOfNormals.OnePerFace)
+                    {
+                        AddUniformNormals(polymesh, ref vMFace, accuracy);
+                    }
+                }
+                IEnumerator<PolymeshFacet> enumerator6 = polymesh.GetFacets().GetEnumerator();
+                try
+                {
+                    while (enumerator6.MoveNext())
+                    {
+                        PolymeshFacet polymeshFacet = enumerator6.Current;
+                        // Each facet adds three indices, so the index list is a flat triangle list
+                        // pointing into vertices.
+                        vMFace.indices.Add(polymeshFacet.V1);
+                        vMFace.indices.Add(polymeshFacet.V2);
+                        vMFace.indices.Add(polymeshFacet.V3);
+                    }
+                }
+                finally
+                {
+                    if (enumerator6 != null)
+                    {
+                        enumerator6.Dispose();
+                    }
+                }
+                // A face with no vertices is dropped before it touches the material list or the
+                // bounding box.
+                if (vMFace.vertices.Count <= 0)
+                {
+                    return;
+                }
+                // Materials are registered on first use. materialIndex is the position in the
+                // Materials list, so that list may only ever be appended to during export.
+                if (!materials.Contains(currentMaterial))
+                {
+                    materials.Add(currentMaterial);
+                }
+                vMFace.materialIndex = materials.IndexOf(currentMaterial);
+                vMFace.faceMaterial = currentMaterial;
+                currentPart.AddFace(vMFace);
+                // The bounding box grows after each face is added, so it covers every face
+                // collected so far.
+                boundingBox.UpdateBoundingBox(currentPart);
+            }
+            catch
+            {
+            }
+        }
+
+        public void AddPerFaceNormals(PolymeshTopology polymesh, ref VMFace face, int accuracy)
+        {
+            foreach (XYZ normal in polymesh.GetNormals())
+            {
+                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
+            }
+        }
+
+        public void AddPerPointNormals(PolymeshTopology polymesh, ref VMFace face, int accuracy)
+        {
+            foreach (XYZ normal in polymesh.GetNormals())
+            {
+                // Each normal is written three times, once for each corner of a facet.
+                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
+                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
+                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
+            }
+        }
+
+        public void AddUniformNormals(PolymeshTopology polymesh, ref VMFace face, int accuracy)
+        {
+            // The single normal at index 0 is repeated once per point, giving one normal per
+            // vertex.
+            int num = polymesh.NumberOfPoints;
+            XYZ item = polymesh.GetNormal(0);
+            int num2 = 0;
+            while (num2 < num)
+            {
+                face.normals.Add(new Point3D(Math.Round(item.X, accuracy), Math.Round(item.Y, accuracy), Math.Round(item.Z, accuracy)));
+                num2++;
+            }
+        }
+
+        public RenderNodeAction OnFaceBegin(FaceNode node)
+        {
+            return RenderNodeAction.Proceed;
+        }
+
+        public void OnFaceEnd(FaceNode node)
+        {
+        }
+
+        public void OnViewEnd(ElementId elementId)
+        {
+        }
+
+        public void OnLight(LightNode node)
+        {
+        }
+
+        public RenderNodeAction OnLinkBegin(LinkNode node)
+        {
+            try
+            {
+                if (isProcessing)
+                {
+                    // The document and the transform are pushed together. OnLinkEnd pops both, so
+                    // elements inside the link resolve their ids against the linked document and
+                    // their points through the link transform.
+                    documentStack.Push(node.GetDocument());
+                    transformStack.Push(transformStack.Peek().Multiply(node.GetTransform()));
+                }
+            }
+            catch
+            {
+            }
+            return RenderNodeAction.Proceed;
+        }
+
+        public void OnLinkEnd(LinkNode node)
+        {
+            try
+            {
+                if (isProcessing)
+                {
+                    documentStack.Pop();
+                    transformStack.Pop();
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        public void OnRPC(RPCNode node)
+        {
+            try
+            {
+                // RPC content is exported from the element's own geometry, using the options
+                // created in the constructor.
+                if (isProcessing && currentElementId != null)
+                {
+                    ExportRpcElement(documentStack.Peek(), uiDocument, currentElementId);
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        public byte[] ImageToBytes(Image image)
+        {
+            using (MemoryStream memoryStream = new MemoryStream())
+            {
+                // Saving with RawFormat keeps the image's original encoding, matching the jpg/png
+                // tag set from the file extension.
+                image.Save(memoryStream, image.RawFormat);
+                return memoryStream.ToArray();
+            }
+        }
+
+        public void ExportRpcElement(Document doc, UIDocument uiDoc, ElementId elementId)
+        {
+            try
+            {
+                GeometryElement geometryElement = doc.GetElement(elementId).get_Geometry(geometryOptions);
+                if (geometryElement != null)
+                {
+                    ExportGeometry(geometryElement);
+                }
+            }
+            catch
+            {
+            }
+        }
+
+        public void SetDefaultMaterialColor(ref VMFace face)
+        {
+            // This sets a mid-grey, fully opaque colour with each channel at 0.5.
+            face.faceMaterial.DiffuseColor = new VMColor(0.5f, 0.5f, 0.5f, 1f);
+        }
+    }
+}
