@@ -96,10 +96,8 @@ namespace ProductSettings
         [MethodImpl(MethodImplOptions.NoInlining)]
         public FusionSetting()
         {
-            // Warmup runs before InitializeInstance, the same order used by the CommonSettings
-            // constructor.
+            // Warmup runs first, as in the CommonSettings constructor.
             RunInitializer();
-            InitializeInstance(this);
         }
 
         /// <summary>
@@ -147,7 +145,7 @@ namespace ProductSettings
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Object GetString(int o)
         {
-            return GVE5ZChHmOilhIufVw.EvsS1unv0EPE9qMGIc.XkRZ9fZtS(o);
+            return Localization.StringTable.GetString(o);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -173,7 +171,7 @@ namespace ProductSettings
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunInitializer()
         {
-            Bootstrap.Core.StartupInitializer.Warmup();
+            Bootstrap.InitGate.WarmUp();
         }
     }
 
@@ -258,14 +256,12 @@ namespace ProductSettings
             CHUNKSIZE = 10.0;
             GUIDASNAME = false;
             SEPARATEOBJ = false;
-            // Called last so that it sees every default already in place.
-            InitializeInstance(this);
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void RunInitializer()
         {
-            Bootstrap.Core.StartupInitializer.Warmup();
+            Bootstrap.InitGate.WarmUp();
         }
 
         public bool IsGuidAsGroupName

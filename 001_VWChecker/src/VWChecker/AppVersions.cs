@@ -92,7 +92,7 @@ namespace VWChecker
 
         internal static object LookupString(int key)
         {
-            return Strings.StringTable.t8OJLt0XG3(key);
+            return Localization.StringTable.GetString(key);
         }
 
         internal static bool AreEqual(object left, object right)

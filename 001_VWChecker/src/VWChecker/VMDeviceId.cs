@@ -180,7 +180,7 @@ namespace VWChecker
         internal static object LookupString(int key)
         {
 
-            return Strings.StringTable.t8OJLt0XG3(key);
+            return Localization.StringTable.GetString(key);
         }
         internal static bool IsNotEqual(object left, object right)
         {

@@ -44,7 +44,7 @@ namespace ProcessLauncher
         /// </summary>
         internal static string LookupStringAt(int id)
         {
-            return StringTable.NuX0Js0hxj(id);
+            return StringTable.GetString(id);
         }
     }
 }

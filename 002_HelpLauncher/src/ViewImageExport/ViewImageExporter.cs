@@ -2,15 +2,6 @@ using Autodesk.Revit.DB;
 
 using ProductSettings;
 
-using RvtARVR.Converter;
-
-using RvtARVR.Converter.Abstractions;
-using RvtARVR.Converter.Internal;
-
-using RvtARVR_Converter;
-
-using RvtARVR_Converter_16_17;
-
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -93,7 +93,7 @@ namespace Checker.Properties
         [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetStringKey(int key)
         {
-            return global::Strings.StringTable.t8OJLt0XG3(key);
+            return global::Localization.StringTable.GetString(key);
         }
 
         [global::System.Runtime.CompilerServices.MethodImplAttribute(global::System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
