@@ -115,10 +115,10 @@ namespace WriterFactory
                         {
                             continue;
                         }
-                        foreach (Point3D item in vMFace.vertices)
+                        foreach (Point3D vertex in vMFace.vertices)
                         {
                             Matrix3D iTransform = vMFace.Transformation;
-                            Point3D iPt = iTransform.Transform(item);
+                            Point3D iPt = iTransform.Transform(vertex);
                             // Scaling is applied after the face transformation, so the transform
                             // works in model units.
                             iPt.Y = (float)(iPt.Y * scaleFactor);

@@ -14,6 +14,31 @@ namespace VMModelContainer
         public int materialIndex;
         public VMMaterial faceMaterial;
 
+        public VMFace()
+        {
+            vertices = new List<Point3D>();
+            uvList = new List<VMUVPoint>();
+            indices = new List<int>();
+            normalIndices = new List<int>();
+            normals = new List<Point3D>();
+            faceMaterial = new VMMaterial();
+        }
+
+        /// <summary>
+        /// A copy with lists of its own; the material is shared.
+        /// </summary>
+        public VMFace(VMFace iFace)
+        {
+            vertices = new List<Point3D>(iFace.vertices);
+            uvList = new List<VMUVPoint>(iFace.uvList);
+            indices = new List<int>(iFace.indices);
+            normalIndices = new List<int>(iFace.normalIndices);
+            normals = new List<Point3D>(iFace.normals);
+            faceMaterial = iFace.faceMaterial;
+            materialIndex = iFace.materialIndex;
+            Transformation = iFace.Transformation;
+        }
+
         /// <summary>
         /// Rebuilds a face as an indexed mesh: input vertices are read as flat triangles of three,
         /// equal positions (per FloatComparer) are merged and triangles that collapse to fewer than

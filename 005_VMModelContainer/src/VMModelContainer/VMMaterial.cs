@@ -96,24 +96,24 @@ namespace VMModelContainer {
                 return false;
             if (obj.AmbientColor != null && this.AmbientColor != null)
             {
-                ambientMatch = (this.AmbientColor.Red == obj.AmbientColor.Red &&
-                                this.AmbientColor.Green == obj.AmbientColor.Green &&
-                                this.AmbientColor.Blue == obj.AmbientColor.Blue &&
-                                this.AmbientColor.Alpha == obj.AmbientColor.Alpha);
+                ambientMatch = (this.AmbientColor.R == obj.AmbientColor.R &&
+                                this.AmbientColor.G == obj.AmbientColor.G &&
+                                this.AmbientColor.B == obj.AmbientColor.B &&
+                                this.AmbientColor.A == obj.AmbientColor.A);
             }
             if (obj.DiffuseColor != null && this.DiffuseColor != null)
             {
-                diffuseMatch = (this.DiffuseColor.Red == obj.DiffuseColor.Red &&
-                                this.DiffuseColor.Green == obj.DiffuseColor.Green &&
-                                this.DiffuseColor.Blue == obj.DiffuseColor.Blue &&
-                                this.DiffuseColor.Alpha == obj.DiffuseColor.Alpha);
+                diffuseMatch = (this.DiffuseColor.R == obj.DiffuseColor.R &&
+                                this.DiffuseColor.G == obj.DiffuseColor.G &&
+                                this.DiffuseColor.B == obj.DiffuseColor.B &&
+                                this.DiffuseColor.A == obj.DiffuseColor.A);
             }
             if (obj.EmissiveColor != null && this.EmissiveColor != null)
             {
-                emissiveMatch = (this.EmissiveColor.Red == obj.EmissiveColor.Red &&
-                                 this.EmissiveColor.Green == obj.EmissiveColor.Green &&
-                                 this.EmissiveColor.Blue == obj.EmissiveColor.Blue &&
-                                 this.EmissiveColor.Alpha == obj.EmissiveColor.Alpha);
+                emissiveMatch = (this.EmissiveColor.R == obj.EmissiveColor.R &&
+                                 this.EmissiveColor.G == obj.EmissiveColor.G &&
+                                 this.EmissiveColor.B == obj.EmissiveColor.B &&
+                                 this.EmissiveColor.A == obj.EmissiveColor.A);
             }
             // The texture path is compared with string equality, so "" and null differ.
             return (ambientMatch && diffuseMatch && emissiveMatch &&

@@ -82,6 +82,40 @@ namespace VMModelContainer
 
       #region Constructor/Destructor
 
+      /// <summary>
+      /// An empty part; it holds one material until AddFace keeps a second one apart.
+      /// </summary>
+      public VMPart(string partName)
+      {
+         this.partName = partName;
+         faceList = new List<VMFace>();
+         lineList = new List<VMLine>();
+         vmMaterialOffSet = new List<VMMaterialOffSet>();
+         faceMaterialList = new List<VMMaterial>();
+         materialIndicesForPDF = new List<int>();
+         isSameMaterial = true;
+      }
+
+      /// <summary>
+      /// A copy with lists of its own, so faces can be added to or removed from it without
+      /// changing the source part.
+      /// </summary>
+      public VMPart(VMPart iPart)
+      {
+         partName = iPart.partName;
+         propertyList = iPart.propertyList;
+         faceList = new List<VMFace>(iPart.faceList);
+         lineList = new List<VMLine>(iPart.lineList);
+         partMaterial = iPart.partMaterial;
+         vmMaterialOffSet = new List<VMMaterialOffSet>(iPart.vmMaterialOffSet);
+         faceMaterialList = new List<VMMaterial>(iPart.faceMaterialList);
+         materialIndicesForPDF = new List<int>(iPart.materialIndicesForPDF);
+         isSameMaterial = iPart.isSameMaterial;
+         isMerged = iPart.isMerged;
+         haveTexture = iPart.haveTexture;
+         Transformation = iPart.Transformation;
+      }
+
       #endregion
 
       #region Utility Functions
