@@ -21,11 +21,15 @@ namespace CommonFiles
             Publish_to_Mobile_View,
             DXF_Converter,
             AR_VR,
+            RVTARVR21,
+            Unity,
+            COLLADA,
+            Revit,
             ALL
         }
 
         /// <summary>
-        /// Numbering follows declared order too, from Fusion at 0 to CADConverter at 9.
+        /// Numbering follows declared order too, from Fusion at 0 to REVIT_VR_AR_CONVERTER at 10.
         /// </summary>
         public enum AppliactionName
         {
@@ -38,7 +42,8 @@ namespace CommonFiles
             Solidworks,
             Revit,
             General,
-            CADConverter
+            CADConverter,
+            REVIT_VR_AR_CONVERTER
         }
 
 

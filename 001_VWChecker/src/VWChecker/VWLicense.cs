@@ -198,7 +198,7 @@ namespace VWChecker
                 if (lt != licenseType.Full)
                 {
                     Ping pingSender = new Ping();
-                    string host = "8.8.8.8";
+                    string host = Environment.GetEnvironmentVariable("VW_ONLINE_CHECK_HOST") ?? "8.8.8.8";
                     byte[] buffer = new byte[32];
                     int timeout = 1000;
                     PingOptions pingOptions = new PingOptions();
@@ -405,6 +405,7 @@ namespace VWChecker
                         DateTime now = DateTime.Now;
                         string newTrial = now.ToString() + TrialDataKey + trialDays;
                         objKeyMgmt.xpcIEFct5(regKey, VMStringCipher.Encrypt(newTrial, TrialDataKey));
+                        daysLeft = trialDays;
                         LicenseIsFor = licenseType.Trial;
                         return true;
                     }
@@ -581,6 +582,7 @@ namespace VWChecker
             Full,               //full license - good for 1 per computer
             Batch,              //batch license - good for batch process
             Limited,            //limited license
+            Viewer,             //viewer license
         }
 
         #endregion
