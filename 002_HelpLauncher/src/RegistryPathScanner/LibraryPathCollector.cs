@@ -81,19 +81,19 @@ namespace RegistryPathScanner
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Autodesk.Revit.Utility.Asset FindTextureAsset(Autodesk.Revit.Utility.AssetProperty a)
+        private Autodesk.Revit.DB.Visual.Asset FindTextureAsset(Autodesk.Revit.DB.Visual.AssetProperty a)
         {
-            if (GetPropertyType(a) == Autodesk.Revit.Utility.AssetPropertyType.APT_Asset)
+            if (GetPropertyType(a) == Autodesk.Revit.DB.Visual.AssetPropertyType.APT_Asset)
             {
                 // A failure while walking a nested asset is swallowed, and the search falls
                 // through to the name filter and the connected properties.
                 try
                 {
-                    Autodesk.Revit.Utility.Asset asset = a as Autodesk.Revit.Utility.Asset;
+                    Autodesk.Revit.DB.Visual.Asset asset = a as Autodesk.Revit.DB.Visual.Asset;
                     if (IsTextureAsset(asset)) return asset;
                     for (int i = 0; i < GetPropertyCount(asset); i++)
                     {
-                        Autodesk.Revit.Utility.Asset found = FindTextureAsset((Autodesk.Revit.Utility.AssetProperty)GetPropertyAt(asset, i));
+                        Autodesk.Revit.DB.Visual.Asset found = FindTextureAsset((Autodesk.Revit.DB.Visual.AssetProperty)GetPropertyAt(asset, i));
                         if (found != null) return found;
                     }
                 }
@@ -114,7 +114,7 @@ namespace RegistryPathScanner
             // the search.
             for (int i = 0; i < GetConnectedPropertyCount(a); i++)
             {
-                Autodesk.Revit.Utility.Asset v = FindTextureAsset((Autodesk.Revit.Utility.AssetProperty)GetConnectedPropertyAt(a, i));
+                Autodesk.Revit.DB.Visual.Asset v = FindTextureAsset((Autodesk.Revit.DB.Visual.AssetProperty)GetConnectedPropertyAt(a, i));
                 if (v != null) return v;
             }
             return null;
@@ -151,12 +151,12 @@ namespace RegistryPathScanner
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Autodesk.Revit.Utility.AssetProperty FindPropertyByName(Autodesk.Revit.Utility.Asset a, String o)
+        private Autodesk.Revit.DB.Visual.AssetProperty FindPropertyByName(Autodesk.Revit.DB.Visual.Asset a, String o)
         {
             int i = 0;
             // Names are compared with exact, case-sensitive equality and the first match is
             // returned. Null means no property has that name.
-            for (; i < GetPropertyCount(a); i++) { if (AreEqualText(GetPropertyName(GetPropertyAt(a, i)), o)) return (Autodesk.Revit.Utility.AssetProperty)GetPropertyAt(a, i); }
+            for (; i < GetPropertyCount(a); i++) { if (AreEqualText(GetPropertyName(GetPropertyAt(a, i)), o)) return (Autodesk.Revit.DB.Visual.AssetProperty)GetPropertyAt(a, i); }
             return null;
         }
 
@@ -203,10 +203,10 @@ namespace RegistryPathScanner
         internal static object JoinFourParts(object a, object o, object s, object v) { return ((string)a) + ((string)o) + ((string)s) + ((string)v); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetAssetPropertyByName(object a, object o) { return ((Autodesk.Revit.Utility.AssetProperties)a)[(string)o]; }
+        internal static object GetAssetPropertyByName(object a, object o) { return ((Autodesk.Revit.DB.Visual.AssetProperties)a)[(string)o]; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetStringValue(object a) { return ((Autodesk.Revit.Utility.AssetPropertyString)a).Value; }
+        internal static object GetStringValue(object a) { return ((Autodesk.Revit.DB.Visual.AssetPropertyString)a).Value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void AppendEntry(object a, object o) { ((MaterialData.MaterialRecord)a).Comment = (string)o; }
@@ -224,25 +224,25 @@ namespace RegistryPathScanner
         internal static void RemoveEntry(object a, object o) { ((MaterialData.MaterialRecord)a).Tag = (string)o; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static Autodesk.Revit.Utility.AssetPropertyType GetPropertyType(object a) { return ((Autodesk.Revit.Utility.AssetProperty)a).Type; }
+        internal static Autodesk.Revit.DB.Visual.AssetPropertyType GetPropertyType(object a) { return ((Autodesk.Revit.DB.Visual.AssetProperty)a).Type; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetPropertyAt(object a, int o) { return ((Autodesk.Revit.Utility.AssetProperties)a)[o]; }
+        internal static object GetPropertyAt(object a, int o) { return ((Autodesk.Revit.DB.Visual.AssetProperties)a)[o]; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetPropertyCount(object a) { return ((Autodesk.Revit.Utility.AssetProperties)a).Size; }
+        internal static int GetPropertyCount(object a) { return ((Autodesk.Revit.DB.Visual.AssetProperties)a).Size; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetPropertyName(object a) { return ((Autodesk.Revit.Utility.AssetProperty)a).Name; }
+        internal static object GetPropertyName(object a) { return ((Autodesk.Revit.DB.Visual.AssetProperty)a).Name; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static int IndexOfText(object a, object o, StringComparison s) { return ((string)a).IndexOf((string)o, s); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object GetConnectedPropertyAt(object a, int o) { return ((Autodesk.Revit.Utility.AssetProperty)a).GetConnectedProperty(o); }
+        internal static object GetConnectedPropertyAt(object a, int o) { return ((Autodesk.Revit.DB.Visual.AssetProperty)a).GetConnectedProperty(o); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static int GetConnectedPropertyCount(object a) { return ((Autodesk.Revit.Utility.AssetProperty)a).NumberOfConnectedProperties; }
+        internal static int GetConnectedPropertyCount(object a) { return ((Autodesk.Revit.DB.Visual.AssetProperty)a).NumberOfConnectedProperties; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object JoinThreeParts(object a, object o, object s) { return ((string)a) + ((string)o) + ((string)s); }

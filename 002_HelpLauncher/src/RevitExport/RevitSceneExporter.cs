@@ -6,7 +6,6 @@ using Revit_Common;
 using ProductSettings;
 using VMModelContainer;
 using RegistryPathScanner;
-using Bootstrap.Startup;
 using MaterialData;
 using Localization;
 using Point3D = System.Windows.Media.Media3D.Point3D;
@@ -54,7 +53,7 @@ namespace RevitExport
 
         public RevitSceneExporter(ExternalCommandData revit, string path)
         {
-            StartupGate.PrepareState();
+            Bootstrap.InitGate.WarmUp();
             outputPath = string.Empty;
             transformStack = new Stack<Transform>();
             documentStack = new Stack<Document>();
@@ -125,7 +124,7 @@ namespace RevitExport
 
         public RenderNodeAction OnViewBegin(ViewNode node)
         {
-            int lod = CommonSettings.getSettings.lod;
+            int lod = CommonSettings.getSettings.LevelOfDetail;
             // Only values from 0 to 15 are passed through as the level of detail. Anything outside
             // that range falls back to 8.
             if (lod <= -1 || lod >= 16)
@@ -407,7 +406,7 @@ namespace RevitExport
                 // has an appearance asset.
                 if (CommonSettings.getSettings.Texture && material.AppearanceAssetId != ElementId.InvalidElementId)
                 {
-                    Autodesk.Revit.Utility.Asset asset =
+                    Autodesk.Revit.DB.Visual.Asset asset =
                         (sourceDocument.GetElement(material.AppearanceAssetId) as AppearanceAssetElement).GetRenderingAsset();
                     pathCollector.s8VOEymSff(record, asset);
                 }
@@ -645,7 +644,7 @@ namespace RevitExport
 
         static string GetResourceString(int id)
         {
-            return (string)StringTable.NuX0Js0hxj(id);
+            return (string)StringTable.GetString(id);
         }
     }
 }

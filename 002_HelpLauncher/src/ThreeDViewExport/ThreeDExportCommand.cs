@@ -42,7 +42,7 @@ namespace ThreeDViewExport
 
                 // A second licence condition; both must pass, and each failure shows the same
                 // message.
-                if (!VWLicense.License().clo())
+                if (!VWLicense.License().VerifyOnlineLicense())
                 {
                     string message = LookupString(116);
                     System.Windows.Forms.MessageBox.Show(LookupString(0), message);
@@ -235,7 +235,7 @@ namespace ThreeDViewExport
         /// </summary>
         internal static string LookupString(int id)
         {
-            return StringTable.NuX0Js0hxj(id);
+            return StringTable.GetString(id);
         }
     }
 }

@@ -13,7 +13,6 @@ namespace AssetScanner
         {
             // Startup warm-up runs before anything else in the constructor.
             InitializeStartup();
-            AiayS1wkFNCAXc06cS3(this);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -249,7 +248,7 @@ namespace AssetScanner
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InitializeStartup()
         {
-            Bootstrap.Bootstrapper.Warmup();
+            Bootstrap.InitGate.WarmUp();
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -279,7 +278,7 @@ namespace AssetScanner
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object GetString(int a)
         {
-            return Resources.StringTable.FpQMGRRLft(a);
+            return Localization.StringTable.GetString(a);
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -339,13 +338,13 @@ namespace AssetScanner
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void PushToStore(object a, object o)
         {
-            ((MaterialModel.IMaterialInfo)a).Yc2YkGG0el((string)o);
+            ((MaterialData.MaterialRecord)a).Comment = (string)o;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static object PopFromStore(object a)
         {
-            return ((MaterialModel.IMaterialInfo)a).TiPYMrRX5w();
+            return ((MaterialData.MaterialRecord)a).Comment;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -363,7 +362,7 @@ namespace AssetScanner
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         internal static void InsertIntoStore(object a, object o)
         {
-            ((MaterialModel.IMaterialInfo)a).wvSYHQ8O4X((string)o);
+            ((MaterialData.MaterialRecord)a).Tag = (string)o;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]

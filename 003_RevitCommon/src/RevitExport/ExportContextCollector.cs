@@ -5,7 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Visual;
 using Autodesk.Revit.UI;
 using AssetScanner;
-using MaterialModel;
+using MaterialData;
 using ProductSettings;
 using Revit_Common;
 using VMModelContainer;
@@ -29,7 +29,7 @@ namespace RevitExport
         private Stack<Document>        documentStack;
         private string                 materialName;
         private AssetPathCollector assetCollector;
-        private Dictionary<Tuple<Document, ElementId>, IMaterialInfo> materialCache;
+        private Dictionary<Tuple<Document, ElementId>, MaterialRecord> materialCache;
         private bool isProcessing;
         private BoundingBox            boundingBox;
         private string fileName;
@@ -66,7 +66,7 @@ namespace RevitExport
             filePath = string.Empty;
             transformStack = new Stack<Transform>();
             documentStack = new Stack<Document>();
-            materialCache = new Dictionary<Tuple<Document, ElementId>, IMaterialInfo>();
+            materialCache = new Dictionary<Tuple<Document, ElementId>, MaterialRecord>();
             isProcessing = true;
             boundingBox = new BoundingBox();
             names = new List<string>();
@@ -139,9 +139,9 @@ namespace RevitExport
         {
             // Only levels 0 to 15 are accepted from the settings. Any other value, including the
             // -1 default, falls back to 8.
-            if (CommonSettings.getSettings.lod > -1 && CommonSettings.getSettings.lod < 16)
+            if (CommonSettings.getSettings.LevelOfDetail > -1 && CommonSettings.getSettings.LevelOfDetail < 16)
             {
-                node.LevelOfDetail = CommonSettings.getSettings.lod;
+                node.LevelOfDetail = CommonSettings.getSettings.LevelOfDetail;
             }
             else
             {
@@ -264,30 +264,30 @@ namespace RevitExport
                 {
                     double num;
                     VMColor vMColor;
-                    IMaterialInfo value = null;
+                    MaterialRecord value = null;
                     // The cache key pairs the current document with the material id, because a
                     // linked document can use the same ElementId for a different material.
                     Tuple<Document, ElementId> key = new Tuple<Document, ElementId>(documentStack.Peek(), node.MaterialId);
                     if (!materialCache.ContainsKey(key))
                     {
                         value = CreateMaterialInfo(key);
-                        materialName = value.uav8IEQab().Replace("#", "[dz]");
-                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TiPYMrRX5w()))
+                        materialName = value.Description.Replace("#", "[dz]");
+                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.Comment))
                         {
                             // The texture file is read and stored as bytes once, when the material
                             // is first seen. Later uses come from the cache.
-                            Image image = Image.FromFile(value.TiPYMrRX5w());
-                            value.W8BYsrIBHx(ImageToBytes(image));
+                            Image image = Image.FromFile(value.Comment);
+                            value.ImageData = ImageToBytes(image);
                             // The extension check is done in lower case. Only ".jpg" is tagged
                             // jpg; any other extension, including ".jpeg", is tagged png.
-                            string text = Path.GetExtension(value.TiPYMrRX5w()).ToLower();
+                            string text = Path.GetExtension(value.Comment).ToLower();
                             if (text == ".jpg")
                             {
-                                value.qbyY5p2NVV("jpg");
+                                value.TexturePath = "jpg";
                             }
                             else
                             {
-                                value.qbyY5p2NVV("png");
+                                value.TexturePath = "png";
                             }
                         }
                         materialCache.Add(key, value);
@@ -297,29 +297,29 @@ namespace RevitExport
                     else
                     {
                         materialCache.TryGetValue(key, out value);
-                        materialName = value.uav8IEQab().Replace("#", "[dz]");
+                        materialName = value.Description.Replace("#", "[dz]");
                         currentMaterial = new VMMaterial();
                         currentMaterial.Name = materialName;
-                        currentMaterial.TexturePath = value.TiPYMrRX5w();
+                        currentMaterial.TexturePath = value.Comment;
                     }
-                    // Worked example for the alpha: a value of 0 from rr2VDUkIQ gives 1.0, fully
+                    // Worked example for the alpha: a transparency of 0 gives 1.0, fully
                     // opaque. A value of 51 gives 1 - 51/255 = 0.8, and because it is above zero
                     // this is then divided by 4, giving 0.2. So any non-zero value drops the alpha
                     // to at most 0.25.
-                    num = 1.0 - value.rr2VDUkIQ() / 255.0;
-                    if (value.rr2VDUkIQ() > 0.0)
+                    num = 1.0 - value.Transparency / 255.0;
+                    if (value.Transparency > 0.0)
                     {
                         num /= 4.0;
                     }
-                    vMColor = new VMColor(value.XmJIZlGq5().Red / 255f, value.XmJIZlGq5().Green / 255f, value.XmJIZlGq5().Blue / 255f, (float)num);
+                    vMColor = new VMColor(value.SurfaceColor.Red / 255f, value.SurfaceColor.Green / 255f, value.SurfaceColor.Blue / 255f, (float)num);
                     currentMaterial.DiffuseColor = vMColor;
                     // Texture data is attached on every call, both for new and for cached
                     // materials, but only when textures are turned on and a path exists.
-                    if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TiPYMrRX5w()))
+                    if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.Comment))
                     {
-                        currentMaterial.TexturePath = value.TiPYMrRX5w();
-                        currentMaterial.TextureImageArr = value.pqlYTLPwjW();
-                        currentMaterial.TextureImageType = value.kCtY6IfeYv();
+                        currentMaterial.TexturePath = value.Comment;
+                        currentMaterial.TextureImageArr = value.ImageData;
+                        currentMaterial.TextureImageType = value.TexturePath;
                     }
                 }
             }
@@ -328,22 +328,22 @@ namespace RevitExport
             }
         }
 
-        private IMaterialInfo CreateMaterialInfo(Tuple<Document, ElementId> key)
+        private MaterialRecord CreateMaterialInfo(Tuple<Document, ElementId> key)
         {
             Document item = key.Item1;
             ElementId item2 = key.Item2;
-            IMaterialInfo materialInfo = new IMaterialInfo();
+            MaterialRecord materialInfo = new MaterialRecord();
             switch (item.GetElement(item2))
             {
                 // Ids that are not a valid Material return an info object with no values set.
                 case Material material when material.IsValidObject:
-                    materialInfo.odU98qveG(material.Name);
+                    materialInfo.Description = material.Name;
                     if (material.Color.IsValid)
                     {
-                        materialInfo.lfXZ4WZby(new Color(material.Color.Red, material.Color.Green, material.Color.Blue));
+                        materialInfo.SurfaceColor = new Color(material.Color.Red, material.Color.Green, material.Color.Blue);
                     }
-                    materialInfo.l37Y3PZV9A(material.Shininess);
-                    materialInfo.ybkvMZ53W(material.Transparency);
+                    materialInfo.Smoothness = material.Shininess;
+                    materialInfo.Transparency = material.Transparency;
                     // The appearance asset is read only when textures are turned on, because it is
                     // used only to collect texture paths.
                     if (CommonSettings.getSettings.Texture && material.AppearanceAssetId != ElementId.InvalidElementId)

@@ -1,0 +1,31 @@
+using System;
+using System.Runtime.CompilerServices;
+
+namespace RegistryPathScanner
+{
+    internal partial class LibraryPathCollector
+    {
+        /// <summary>
+        /// Finds the texture asset in a material's rendering asset and stores its resolved bitmap
+        /// path as the record's Comment ("" when the file is not found); a material without a
+        /// texture leaves the record as it is.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        public void s8VOEymSff(MaterialData.MaterialRecord a, Autodesk.Revit.DB.Visual.Asset o)
+        {
+            Autodesk.Revit.DB.Visual.Asset texture = FindTextureAsset(o);
+            if (texture == null) return;
+            Object bitmap = FindPropertyByName(texture, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap);
+            AppendEntry(a, ResolveTexturePath((String)GetStringValue(bitmap)));
+        }
+
+        /// <summary>
+        /// A texture asset is one that holds the bitmap path property.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        private bool IsTextureAsset(Autodesk.Revit.DB.Visual.Asset a)
+        {
+            return FindPropertyByName(a, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap) != null;
+        }
+    }
+}

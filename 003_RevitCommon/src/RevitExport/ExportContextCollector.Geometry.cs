@@ -1,0 +1,70 @@
+using System;
+using Autodesk.Revit.DB;
+using ProductSettings;
+using VMModelContainer;
+using Point3D = System.Windows.Media.Media3D.Point3D;
+
+namespace RevitExport
+{
+    internal partial class ExportContextCollector
+    {
+        /// <summary>
+        /// Adds every mesh of an element's geometry to the current part: instances through their
+        /// placed geometry, solids face by face.
+        /// </summary>
+        private void ExportGeometry(GeometryElement geometryElement)
+        {
+            foreach (GeometryObject geometryObject in geometryElement)
+            {
+                if (geometryObject is GeometryInstance instance)
+                {
+                    ExportGeometry(instance.GetInstanceGeometry());
+                }
+                else if (geometryObject is Solid solid)
+                {
+                    foreach (Face face in solid.Faces)
+                    {
+                        ExportMesh(face.Triangulate());
+                    }
+                }
+                else if (geometryObject is Mesh mesh)
+                {
+                    ExportMesh(mesh);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same steps as OnPolymesh, with the default grey material in place of the current one.
+        /// </summary>
+        private void ExportMesh(Mesh mesh)
+        {
+            VMFace vMFace = new VMFace();
+            int accuracy = CommonSettings.getSettings.Accuracy;
+            foreach (XYZ point in mesh.Vertices)
+            {
+                XYZ xYZ = transformStack.Peek().OfPoint(point);
+                vMFace.vertices.Add(new Point3D((float)Math.Round(xYZ.X, accuracy), (float)Math.Round(xYZ.Y, accuracy), (float)Math.Round(xYZ.Z, accuracy)));
+            }
+            for (int i = 0; i < mesh.NumTriangles; i++)
+            {
+                MeshTriangle triangle = mesh.get_Triangle(i);
+                vMFace.indices.Add((int)triangle.get_Index(0));
+                vMFace.indices.Add((int)triangle.get_Index(1));
+                vMFace.indices.Add((int)triangle.get_Index(2));
+            }
+            if (vMFace.vertices.Count <= 0)
+            {
+                return;
+            }
+            SetDefaultMaterialColor(ref vMFace);
+            if (!materials.Contains(vMFace.faceMaterial))
+            {
+                materials.Add(vMFace.faceMaterial);
+            }
+            vMFace.materialIndex = materials.IndexOf(vMFace.faceMaterial);
+            currentPart.AddFace(vMFace);
+            boundingBox.UpdateBoundingBox(currentPart);
+        }
+    }
+}
