@@ -29,20 +29,20 @@ namespace Revit_ARVR
             string imgPath = Path.Combine(executingAssemblyFolder, "iStreet2Earth.ico");
             string imgPath2 = Path.Combine(executingAssemblyFolder, "f+dVh`Xd*\x7Fc~e");
             string name = ("\x61滱義秵䜷秶郹稻顼零º顽ʶ〵顼घ");
-            // The last argument is the full name of the command class Revit loads from this
-            // assembly when the button is clicked; renaming that class breaks the button.
-            PushButtonData button = (new PushButtonData("vs_VRARConverterButton", "vs_VRARConverterButton", executingAssemblyPath, "mfR39ZrCsFEk8o46cP.VExKqhf4XckRw5QH37"));
+            // The last argument is the full name of the command class Revit creates from this
+            // assembly when the button is clicked.
+            PushButtonData button = (new PushButtonData("vs_VRARConverterButton", "vs_VRARConverterButton", executingAssemblyPath, "ThreeDViewExport.ThreeDExportCommand"));
             button.ToolTip = "Valridex.Revit20Unity 버튼";
             // The help target is plain string concatenation with the folder, so no separator is
             // inserted between them.
             ContextualHelp contextualHelp = new ContextualHelp(ContextualHelpType.Url, executingAssemblyFolder + ("e~c\x7F`ydI|yycxGeA\x42yzxb~y|\"")); button.SetContextualHelp(contextualHelp);
             button.LargeImage = (new BitmapImage(new Uri(imgPath)));
-            PushButtonData webButton = (new PushButtonData("vs_HelpButton", "vs_HelpButton", executingAssemblyPath, "C7HXKg46gwuxX5lPgo.WALfa6HvdyU63gpyGn"));
+            PushButtonData webButton = (new PushButtonData("vs_HelpButton", "vs_HelpButton", executingAssemblyPath, "HelpLauncher.HelpCommand"));
             webButton.ToolTip = ("繝緹緹羒擼桃紱綘缭織簈线綎镅");
             ContextualHelp contextualHelp2 = new ContextualHelp(ContextualHelpType.Url, executingAssemblyFolder + ("e~c\x7F`ydI|yycxGeA\x42yzxb~y|\"")); webButton.SetContextualHelp(contextualHelp2);
             // The help and image buttons share the same icon file.
             webButton.LargeImage = (new BitmapImage(new Uri(imgPath2)));
-            PushButtonData imagebutton = (new PushButtonData("vs_Converter_ImageButton", "vs_Converter_ImageButton", executingAssemblyPath, "C9YoL7s6bcfVhVgT7K.Vwejf1Tk8lsgmnf2gF"));
+            PushButtonData imagebutton = (new PushButtonData("vs_Converter_ImageButton", "vs_Converter_ImageButton", executingAssemblyPath, "ProcessLauncher.OpenProcessCommand"));
             imagebutton.ToolTip = ("ن钶摵铹窱栚○㉳罧报ǲ䵷缯澏ḸĆ㲶㒻淨荘洘ी饭缯澏ḼਮⅩ");
             ContextualHelp contextualHelp3 = new ContextualHelp(ContextualHelpType.Url, executingAssemblyFolder + ("e~c\x7F`ydI|yycxGeA\x42yzxb~y|\"")); imagebutton.SetContextualHelp(contextualHelp3);
             imagebutton.LargeImage = (new BitmapImage(new Uri(imgPath2)));
