@@ -261,7 +261,7 @@ namespace Autodesk.Revit.DB
             if (Placement == null)
                 return geometry;
             GeometryElement placed = new GeometryElement();
-            placed.Add(new GeometryInstance(Placement, geometry));
+            placed.Add(new GeometryInstance(geometry));
             return placed;
         }
     }

@@ -3,7 +3,6 @@
 // run here.
 using System.Collections;
 using System.Collections.Generic;
-using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
@@ -84,7 +83,6 @@ namespace Autodesk.Revit.DB
 
     public abstract class GeometryObject
     {
-        internal abstract GeometryObject Transformed(Transform transform);
     }
 
     public class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
@@ -105,38 +103,24 @@ namespace Autodesk.Revit.DB
         {
             return GetEnumerator();
         }
-
-        internal override GeometryObject Transformed(Transform transform)
-        {
-            GeometryElement result = new GeometryElement();
-            foreach (GeometryObject geometryObject in objects)
-                result.Add(geometryObject.Transformed(transform));
-            return result;
-        }
     }
 
+    /// <summary>
+    /// A placed element's geometry: its symbol geometry, in the coordinates of the element
+    /// before the placement transform.
+    /// </summary>
     public class GeometryInstance : GeometryObject
     {
-        readonly Transform transform;
         readonly GeometryElement symbolGeometry;
 
-        public GeometryInstance(Transform transform, GeometryElement symbolGeometry)
+        public GeometryInstance(GeometryElement symbolGeometry)
         {
-            this.transform = transform;
             this.symbolGeometry = symbolGeometry;
         }
 
-        /// <summary>
-        /// The symbol's geometry placed with the instance transform, in model coordinates.
-        /// </summary>
-        public GeometryElement GetInstanceGeometry()
+        public GeometryElement GetSymbolGeometry()
         {
-            return (GeometryElement)symbolGeometry.Transformed(transform);
-        }
-
-        internal override GeometryObject Transformed(Transform outer)
-        {
-            return new GeometryInstance(outer.Multiply(transform), symbolGeometry);
+            return symbolGeometry;
         }
     }
 
@@ -148,11 +132,6 @@ namespace Autodesk.Revit.DB
         }
 
         public IList<Face> Faces { get; private set; }
-
-        internal override GeometryObject Transformed(Transform transform)
-        {
-            return new Solid(Faces.Select(f => new Face(f.Triangulate().get_Transformed(transform))).ToList());
-        }
     }
 
     /// <summary>
@@ -175,16 +154,16 @@ namespace Autodesk.Revit.DB
 
     public class MeshTriangle
     {
-        readonly uint[] indices;
+        readonly PolymeshFacet facet;
 
-        internal MeshTriangle(uint[] indices)
+        internal MeshTriangle(PolymeshFacet facet)
         {
-            this.indices = indices;
+            this.facet = facet;
         }
 
         public uint get_Index(int idx)
         {
-            return indices[idx];
+            return (uint)(idx == 0 ? facet.V1 : idx == 1 ? facet.V2 : facet.V3);
         }
     }
 
@@ -207,18 +186,7 @@ namespace Autodesk.Revit.DB
 
         public MeshTriangle get_Triangle(int idx)
         {
-            PolymeshFacet t = triangles[idx];
-            return new MeshTriangle(new[] { (uint)t.V1, (uint)t.V2, (uint)t.V3 });
-        }
-
-        public Mesh get_Transformed(Transform transform)
-        {
-            return new Mesh(Vertices.Select(transform.OfPoint).ToList(), triangles);
-        }
-
-        internal override GeometryObject Transformed(Transform transform)
-        {
-            return get_Transformed(transform);
+            return new MeshTriangle(triangles[idx]);
         }
     }
 }

@@ -10,14 +10,14 @@ namespace RevitExport
     {
         /// <summary>
         /// Adds every mesh of an element's geometry to the current part: instances through their
-        /// placed geometry, solids face by face.
+        /// symbol geometry, which the transform on top of the stack places, solids face by face.
         /// </summary>
         void ProcessGeometryElement(GeometryElement geometry)
         {
             foreach (GeometryObject item in geometry)
             {
                 if (item is GeometryInstance)
-                    ProcessGeometryElement(((GeometryInstance)item).GetInstanceGeometry());
+                    ProcessGeometryElement(((GeometryInstance)item).GetSymbolGeometry());
                 else if (item is Solid)
                 {
                     foreach (Face face in ((Solid)item).Faces)

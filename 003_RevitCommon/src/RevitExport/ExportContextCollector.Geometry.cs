@@ -10,7 +10,7 @@ namespace RevitExport
     {
         /// <summary>
         /// Adds every mesh of an element's geometry to the current part: instances through their
-        /// placed geometry, solids face by face.
+        /// symbol geometry, which the transform on top of the stack places, solids face by face.
         /// </summary>
         private void ExportGeometry(GeometryElement geometryElement)
         {
@@ -18,7 +18,7 @@ namespace RevitExport
             {
                 if (geometryObject is GeometryInstance instance)
                 {
-                    ExportGeometry(instance.GetInstanceGeometry());
+                    ExportGeometry(instance.GetSymbolGeometry());
                 }
                 else if (geometryObject is Solid solid)
                 {
