@@ -54,7 +54,7 @@ namespace RevitHost
                     ExternalCommandData commandData = new ExternalCommandData(new UIApplication(new Autodesk.Revit.ApplicationServices.Application(), document));
                     IExternalCommand command = (IExternalCommand)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.ClassName);
                     string message = "";
-                    Console.WriteLine(button.Name + ": " + command.Execute(commandData, ref message, new ElementSet()) + " " + message);
+                    Console.WriteLine(button.Name + ": " + command.Execute(commandData, ref message, new ElementSet()) + (message == "" ? "" : " " + message));
                 }
             }
 
