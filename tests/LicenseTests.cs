@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Security.Cryptography;
 using CommonFiles;
 using Microsoft.Win32;
@@ -13,17 +15,34 @@ namespace Revit_ARVR.Tests
         // The product as App.OnStartup names it, and the trial record's separator in VWLicense.
         const string AppProduct = "REVIT_VR_AR_CONVERTER\\RVTARVR21";
         const string TrialDataKey = "<trial-data-key>";
+        const string KeyPath = @"Software\VWChecker";
+
+        // The user's own licence records, kept before a test changes them; null when there were none.
+        readonly Dictionary<string, Tuple<object, RegistryValueKind>> kept;
+
+        public LicenseTests()
+        {
+            using (RegistryKey key = Registry.CurrentUser.OpenSubKey(KeyPath))
+                kept = key?.GetValueNames().ToDictionary(name => name,
+                    name => Tuple.Create(key.GetValue(name, null, RegistryValueOptions.DoNotExpandEnvironmentNames), key.GetValueKind(name)));
+        }
 
         static VWLicense FreshUser()
         {
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\VWChecker", false);
+            Registry.CurrentUser.DeleteSubKeyTree(KeyPath, false);
             return VWLicense.License("REVIT_VR_AR_CONVERTER", "RVTARVR21");
         }
 
-        // The records these tests store would fail the add-in's next start.
+        // The records these tests store would fail the add-in's next start: they go, and the user's
+        // come back as they were.
         public void Dispose()
         {
-            Registry.CurrentUser.DeleteSubKeyTree(@"Software\VWChecker", false);
+            Registry.CurrentUser.DeleteSubKeyTree(KeyPath, false);
+            if (kept == null)
+                return;
+            using (RegistryKey key = Registry.CurrentUser.CreateSubKey(KeyPath))
+                foreach (var value in kept)
+                    key.SetValue(value.Key, value.Value.Item1, value.Value.Item2);
         }
 
         [Fact]
