@@ -534,35 +534,26 @@ namespace Autodesk.Revit.DB
     public enum ExportRange
     {
         CurrentView,
-        VisibleRegionOfCurrentView,
         SetOfViews
     }
 
     public enum ZoomFitType
     {
-        FitToPage,
-        Zoom
+        FitToPage
     }
 
     public enum FitDirectionType
     {
-        Horizontal,
-        Vertical
+        Horizontal
     }
 
     public enum ImageFileType
     {
-        BMP,
-        JPEGLossless,
-        PNG,
-        TIFF
+        PNG
     }
 
     public enum ImageResolution
     {
-        DPI_72,
-        DPI_150,
-        DPI_300,
         DPI_600
     }
 

@@ -7,8 +7,7 @@ namespace Autodesk.Revit.DB
 {
     public enum RenderNodeAction
     {
-        Proceed,
-        Skip
+        Proceed
     }
 
     public class ViewNode

@@ -11,8 +11,7 @@ namespace Autodesk.Revit.Attributes
 {
     public enum TransactionMode
     {
-        Manual,
-        ReadOnly
+        Manual
     }
 
     [AttributeUsage(AttributeTargets.Class)]
@@ -20,10 +19,7 @@ namespace Autodesk.Revit.Attributes
     {
         public TransactionAttribute(TransactionMode mode)
         {
-            Mode = mode;
         }
-
-        public TransactionMode Mode { get; private set; }
     }
 }
 
@@ -74,8 +70,7 @@ namespace Autodesk.Revit.UI
     public enum Result
     {
         Failed = -1,
-        Succeeded = 0,
-        Cancelled = 1
+        Succeeded = 0
     }
 
     public interface IExternalCommand
@@ -125,21 +120,14 @@ namespace Autodesk.Revit.UI
 
     public enum ContextualHelpType
     {
-        Url,
-        ChmFile,
-        ContextId
+        Url
     }
 
     public class ContextualHelp
     {
         public ContextualHelp(ContextualHelpType helpType, string helpPath)
         {
-            HelpType = helpType;
-            HelpPath = helpPath;
         }
-
-        public ContextualHelpType HelpType { get; private set; }
-        public string HelpPath { get; private set; }
     }
 
     public abstract class RibbonItemData
@@ -147,18 +135,14 @@ namespace Autodesk.Revit.UI
         protected RibbonItemData(string name, string text)
         {
             Name = name;
-            Text = text;
         }
 
         public string Name { get; private set; }
-        public string Text { get; set; }
         public string ToolTip { get; set; }
         public ImageSource LargeImage { get; set; }
-        public ContextualHelp ContextualHelp { get; private set; }
 
         public void SetContextualHelp(ContextualHelp contextualHelp)
         {
-            ContextualHelp = contextualHelp;
         }
     }
 
@@ -179,12 +163,10 @@ namespace Autodesk.Revit.UI
         internal RibbonItem(RibbonItemData data)
         {
             Name = data.Name;
-            ItemText = data.Text;
             ToolTip = data.ToolTip;
         }
 
         public string Name { get; private set; }
-        public string ItemText { get; set; }
         public string ToolTip { get; set; }
     }
 

@@ -27,7 +27,6 @@ namespace Autodesk.Revit.DB.Visual
 {
     public enum AssetPropertyType
     {
-        APT_Unknown,
         APT_DoubleArray4d,
         APT_String,
         APT_Asset

@@ -1,6 +1,5 @@
 // Stand-in for WPF's BitmapImage and MessageBox (PresentationCore, PresentationFramework), which
-// do not run under Mono: the image keeps its address and decodes nothing; the message box is the
-// Windows Forms one.
+// do not run under Mono: the image decodes nothing; the message box is the Windows Forms one.
 namespace System.Windows.Media
 {
     public abstract class ImageSource
@@ -14,10 +13,7 @@ namespace System.Windows.Media.Imaging
     {
         public BitmapImage(Uri uriSource)
         {
-            UriSource = uriSource;
         }
-
-        public Uri UriSource { get; set; }
     }
 }
 
