@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ProductSettings;
 using UserInterface;
@@ -37,6 +38,21 @@ namespace Revit_ARVR.Tests
                     settings.Normals = false;
                     settings.CheckBoxDontShowAtConvert = false;
                 }
+            }
+        }
+
+        [Fact]
+        public void MeshQuality_RisesOneStepEveryThreeLevelsOfDetail()
+        {
+            CommonSettings settings = CommonSettings.getSettings;
+            try
+            {
+                Assert.Equal(new[] { 0, 0, 0, 1, 1, 1, 2, 2, 2, 3, 3, 3, 4, 4, 4 },
+                    Enumerable.Range(1, 15).Select(level => { settings.LevelOfDetail = level; return FusionSetting.getMeshQuality(); }));
+            }
+            finally
+            {
+                settings.LevelOfDetail = 8;
             }
         }
 

@@ -11,10 +11,8 @@ namespace ProductSettings
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static int getMeshQuality()
         {
-            // The level of detail is bucketed into five mesh quality steps, 0 to 4; values outside
-            // 1..15, including the unset value 0, fall to the default of 2. The buckets are not
-            // contiguous: 11 maps to 2 while 9, 10 and 12 map to 3, so reordering cases changes
-            // output.
+            // The level of detail is bucketed into five mesh quality steps of three levels each, 0
+            // to 4; values outside 1..15, including the unset value 0, fall to the default of 2.
             switch (GetLevelOfDetail(GetSettings()))
             {
                 case 1:
@@ -27,10 +25,10 @@ namespace ProductSettings
                     return 1;
                 case 7:
                 case 8:
-                case 11:
-                    return 2;
                 case 9:
+                    return 2;
                 case 10:
+                case 11:
                 case 12:
                     return 3;
                 case 13:
