@@ -37,6 +37,13 @@ namespace Revit_ARVR.Tests
             part.AddFace(Triangle(new VMColor(0, 0, 1, 1)));
             Assert.Equal(2, part.faceList.Count);
             Assert.False(part.IsSameMaterial);
+            Assert.False(part.HaveTexture);
+
+            VMPart floor = new VMPart("Floor");
+            VMFace wood = Triangle(new VMColor());
+            wood.faceMaterial.TexturePath = "wood.png";
+            floor.AddFace(wood);
+            Assert.True(floor.HaveTexture);
         }
 
         [Fact]

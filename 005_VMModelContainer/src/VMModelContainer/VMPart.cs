@@ -198,12 +198,6 @@ namespace VMModelContainer
                   faceList[v].uvList.AddRange(face.uvList);
             }
 
-            // A textured face sets the flag only after faceList already holds at least one face.
-            // When the first face is added through the else branch, its texture is never recorded
-            // here.
-            if (face.faceMaterial.TexturePath != "")
-               haveTexture = true;
-
             if (!found)
             {
                faceList.Add(face);
@@ -213,6 +207,10 @@ namespace VMModelContainer
          {
             faceList.Add(face);
          }
+
+         // Any textured face, the first one too, marks the part as textured.
+         if (face.faceMaterial.TexturePath != "")
+            haveTexture = true;
 
          // Because same-material faces are merged, more than one entry means the part holds at
          // least two distinct materials.
