@@ -44,43 +44,44 @@ namespace AssetScanner
 
             // The 32-bit registry view is opened explicitly, so the same keys are read whether the
             // host process is 32- or 64-bit.
-            Microsoft.Win32.RegistryKey key = (Microsoft.Win32.RegistryKey)OpenRegistryHive(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            key = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(key, GetString(1954));
-            // If this registry key is absent, collection stops here and the second registry
-            // section is never read; the paths already gathered are kept.
-            if (key == null)
+            Microsoft.Win32.RegistryKey hive = (Microsoft.Win32.RegistryKey)OpenRegistryHive(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
+            Microsoft.Win32.RegistryKey key = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(hive, GetString(1954));
+            CloseKey(hive);
+            // If this registry key is absent, the second registry section is still read; the
+            // paths already gathered are kept.
+            if (key != null)
             {
-                return;
-            }
-            string[] libraryNames = (string[])ListSubKeyNames(key);
-            // The loop bound re-reads SubKeyCount while indexing the name array read once above;
-            // both come from the same open key.
-            for (int index = 0; index < GetSubKeyCount(key); index++)
-            {
-                object libraryKey = OpenRegistrySubKey(key, libraryNames[index]);
-                string location = (string)GetRegistryValue(libraryKey, GetString(2050));
-                // Library entries without the location value are skipped, but their subkey is
-                // still closed below.
-                if (location != null)
+                string[] libraryNames = (string[])ListSubKeyNames(key);
+                // The loop bound re-reads SubKeyCount while indexing the name array read once
+                // above; both come from the same open key.
+                for (int index = 0; index < GetSubKeyCount(key); index++)
                 {
-                    // The directory part of the registered location is taken first, so the stored
-                    // value is treated as a file path and its last segment is dropped before the
-                    // suffix is appended.
-                    string path = (string)ConcatPaths(GetDirectory(location), GetString(2078));
-                    // Duplicates are skipped with an ordinal Contains check, so paths differing
-                    // only in case or trailing separators are both kept.
-                    if (!searchPaths.Contains(path))
+                    object libraryKey = OpenRegistrySubKey(key, libraryNames[index]);
+                    string location = (string)GetRegistryValue(libraryKey, GetString(2050));
+                    // Library entries without the location value are skipped, but their subkey is
+                    // still closed below.
+                    if (location != null)
                     {
-                        searchPaths.Add(path);
+                        // The directory part of the registered location is taken first, so the
+                        // stored value is treated as a file path and its last segment is dropped
+                        // before the suffix is appended.
+                        string path = (string)ConcatPaths(GetDirectory(location), GetString(2078));
+                        // Duplicates are skipped with an ordinal Contains check, so paths differing
+                        // only in case or trailing separators are both kept.
+                        if (!searchPaths.Contains(path))
+                        {
+                            searchPaths.Add(path);
+                        }
                     }
+                    CloseKey(libraryKey);
                 }
-                CloseKey(libraryKey);
+                CloseKey(key);
             }
-            CloseKey(key);
 
-            key = (Microsoft.Win32.RegistryKey)OpenRegistryHive(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            key = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(key, GetString(2126));
-            // A missing key ends collection early; the first key was already closed above.
+            hive = (Microsoft.Win32.RegistryKey)OpenRegistryHive(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
+            key = (Microsoft.Win32.RegistryKey)OpenRegistrySubKey(hive, GetString(2126));
+            CloseKey(hive);
+            // A missing key ends collection; the first key was already closed above.
             if (key == null)
             {
                 return;

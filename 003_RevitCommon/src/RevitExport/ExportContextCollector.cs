@@ -11,6 +11,7 @@ using Revit_Common;
 using VMModelContainer;
 using Environment = System.Environment;
 using Image = System.Drawing.Image;
+using ImageFormat = System.Drawing.Imaging.ImageFormat;
 using Point3D = System.Windows.Media.Media3D.Point3D;
 
 namespace RevitExport
@@ -275,19 +276,27 @@ namespace RevitExport
                         if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.Comment))
                         {
                             // The texture file is read and stored as bytes once, when the material
-                            // is first seen. Later uses come from the cache.
-                            Image image = Image.FromFile(value.Comment);
-                            value.ImageData = ImageToBytes(image);
-                            // The extension check is done in lower case. Only ".jpg" is tagged
-                            // jpg; any other extension, including ".jpeg", is tagged png.
-                            string text = Path.GetExtension(value.Comment).ToLower();
-                            if (text == ".jpg")
+                            // is first seen. Later uses come from the cache. An image that cannot
+                            // be read leaves the material untextured.
+                            try
                             {
-                                value.TexturePath = "jpg";
+                                using (Image image = Image.FromFile(value.Comment))
+                                    value.ImageData = ImageToBytes(image);
+                                // The extension check is done in lower case. ".jpg" and ".jpeg"
+                                // are tagged jpg; any other extension is tagged png.
+                                string text = Path.GetExtension(value.Comment).ToLower();
+                                if (text == ".jpg" || text == ".jpeg")
+                                {
+                                    value.TexturePath = "jpg";
+                                }
+                                else
+                                {
+                                    value.TexturePath = "png";
+                                }
                             }
-                            else
+                            catch (Exception)
                             {
-                                value.TexturePath = "png";
+                                value.Comment = string.Empty;
                             }
                         }
                         materialCache.Add(key, value);
@@ -302,11 +311,11 @@ namespace RevitExport
                         currentMaterial.Name = materialName;
                         currentMaterial.TexturePath = value.Comment;
                     }
-                    // Worked example for the alpha: a transparency of 0 gives 1.0, fully
-                    // opaque. A value of 51 gives 1 - 51/255 = 0.8, and because it is above zero
+                    // Worked example for the alpha, from a 0-100 transparency: 0 gives 1.0, fully
+                    // opaque. A value of 20 gives 1 - 20/100 = 0.8, and because it is above zero
                     // this is then divided by 4, giving 0.2. So any non-zero value drops the alpha
-                    // to at most 0.25.
-                    num = 1.0 - value.Transparency / 255.0;
+                    // below 0.25.
+                    num = 1.0 - value.Transparency / 100.0;
                     if (value.Transparency > 0.0)
                     {
                         num /= 4.0;
@@ -478,13 +487,19 @@ namespace RevitExport
 
         public void AddPerPointNormals(PolymeshTopology polymesh, ref VMFace face, int accuracy)
         {
+            Point3D[] pointNormals = new Point3D[polymesh.NumberOfPoints];
+            IList<PolymeshFacet> facets = polymesh.GetFacets();
+            int facetIndex = 0;
             foreach (XYZ normal in polymesh.GetNormals())
             {
-                // Each normal is written three times, once for each corner of a facet.
-                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
-                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
-                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
+                // Each facet's normal is given to its three corner points, so there is one normal
+                // per point; a point shared by facets keeps the normal of the last of them.
+                PolymeshFacet facet = facets[facetIndex++];
+                pointNormals[facet.V1] = new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy));
+                pointNormals[facet.V2] = new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy));
+                pointNormals[facet.V3] = new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy));
             }
+            face.normals.AddRange(pointNormals);
         }
 
         public void AddUniformNormals(PolymeshTopology polymesh, ref VMFace face, int accuracy)
@@ -541,11 +556,16 @@ namespace RevitExport
         {
             try
             {
-                if (isProcessing)
+                // Only what OnLinkBegin pushed is popped: the linked document is on top exactly
+                // when it was pushed.
+                if (documentStack.Peek().Equals(node.GetDocument()))
                 {
                     documentStack.Pop();
                     transformStack.Pop();
                 }
+                // The linked elements replaced the link instance's own part; an empty one keeps
+                // its OnElementEnd from adding the last of them again.
+                currentPart = new VMPart(string.Empty);
             }
             catch
             {
@@ -572,9 +592,9 @@ namespace RevitExport
         {
             using (MemoryStream memoryStream = new MemoryStream())
             {
-                // Saving with RawFormat keeps the image's original encoding, matching the jpg/png
-                // tag set from the file extension.
-                image.Save(memoryStream, image.RawFormat);
+                // A JPEG keeps its encoding and any other image is saved as PNG, matching the
+                // jpg/png tag set from the file extension.
+                image.Save(memoryStream, image.RawFormat.Equals(ImageFormat.Jpeg) ? ImageFormat.Jpeg : ImageFormat.Png);
                 return memoryStream.ToArray();
             }
         }

@@ -31,12 +31,11 @@ namespace Revit_Common
                         case StorageType.ElementId:
                             var elementid = prop.AsElementId();
 
-                            // For any valid id the element's own name is stored, not the
-                            // referenced element's; negative ids, such as the invalid id -1, are
-                            // stored as the number.
+                            // For any valid id the referenced element's name is stored; negative
+                            // ids, such as the invalid id -1, are stored as the number.
                             if (elementid.IntegerValue >= 0)
                             {
-                                value += element.Name;
+                                value += element.Document.GetElement(elementid).Name;
                             }
                             else
                             {
