@@ -227,20 +227,20 @@ namespace WriterFactory
                 if (CommonSettings.getSettings.Y_Z_Flip)
                 {
                     // Cameras use the same axis flip as the vertices, but scaleFactor is not
-                    // applied to them.
-                    position = camera.CameraPosition.X + " " + camera.CameraPosition.Z + " " + -camera.CameraPosition.Y;
-                    forward = camera.ViewDirection.X + " " + camera.ViewDirection.Z + " " + -camera.ViewDirection.Y;
-                    up = camera.UpVector.X + " " + camera.UpVector.Z + " " + -camera.UpVector.Y;
-                    right = camera.LeftDirection.X + " " + camera.LeftDirection.Z + " " + -camera.LeftDirection.Y;
+                    // applied to them. Numbers are written in the invariant format, as colours are.
+                    position = camera.CameraPosition.X.ToString(cultureInfo) + " " + camera.CameraPosition.Z.ToString(cultureInfo) + " " + (-camera.CameraPosition.Y).ToString(cultureInfo);
+                    forward = camera.ViewDirection.X.ToString(cultureInfo) + " " + camera.ViewDirection.Z.ToString(cultureInfo) + " " + (-camera.ViewDirection.Y).ToString(cultureInfo);
+                    up = camera.UpVector.X.ToString(cultureInfo) + " " + camera.UpVector.Z.ToString(cultureInfo) + " " + (-camera.UpVector.Y).ToString(cultureInfo);
+                    right = camera.LeftDirection.X.ToString(cultureInfo) + " " + camera.LeftDirection.Z.ToString(cultureInfo) + " " + (-camera.LeftDirection.Y).ToString(cultureInfo);
                 }
                 else
                 {
-                    position = camera.CameraPosition.X + " " + camera.CameraPosition.Y + " " + camera.CameraPosition.Z;
-                    forward = camera.ViewDirection.X + " " + camera.ViewDirection.Y + " " + camera.ViewDirection.Z;
-                    up = camera.UpVector.X + " " + camera.UpVector.Y + " " + camera.UpVector.Z;
-                    right = camera.LeftDirection.X + " " + camera.LeftDirection.Y + " " + camera.LeftDirection.Z;
+                    position = camera.CameraPosition.X.ToString(cultureInfo) + " " + camera.CameraPosition.Y.ToString(cultureInfo) + " " + camera.CameraPosition.Z.ToString(cultureInfo);
+                    forward = camera.ViewDirection.X.ToString(cultureInfo) + " " + camera.ViewDirection.Y.ToString(cultureInfo) + " " + camera.ViewDirection.Z.ToString(cultureInfo);
+                    up = camera.UpVector.X.ToString(cultureInfo) + " " + camera.UpVector.Y.ToString(cultureInfo) + " " + camera.UpVector.Z.ToString(cultureInfo);
+                    right = camera.LeftDirection.X.ToString(cultureInfo) + " " + camera.LeftDirection.Y.ToString(cultureInfo) + " " + camera.LeftDirection.Z.ToString(cultureInfo);
                 }
-                JObject item = new JObject(new JProperty("name", camera.ViewName), new JProperty("position", position), new JProperty("up", up), new JProperty("forward", forward), new JProperty("right", right), new JProperty("matrix", camera.ViewRotation.A + " " + camera.ViewRotation.B + " " + camera.ViewRotation.C + " " + camera.ViewRotation.D));
+                JObject item = new JObject(new JProperty("name", camera.ViewName), new JProperty("position", position), new JProperty("up", up), new JProperty("forward", forward), new JProperty("right", right), new JProperty("matrix", camera.ViewRotation.A.ToString(cultureInfo) + " " + camera.ViewRotation.B.ToString(cultureInfo) + " " + camera.ViewRotation.C.ToString(cultureInfo) + " " + camera.ViewRotation.D.ToString(cultureInfo)));
                 m_Cameras.Add(item);
             }
         }

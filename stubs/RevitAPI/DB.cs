@@ -450,17 +450,11 @@ namespace Autodesk.Revit.DB
         {
             PathName = pathName;
             Settings = new Settings();
-            Links = new List<LinkNode>();
         }
 
         public string PathName { get; private set; }
         public View ActiveView { get; set; }
         public Settings Settings { get; private set; }
-
-        /// <summary>
-        /// Linked documents, each with the transform that places it in this one.
-        /// </summary>
-        public IList<LinkNode> Links { get; private set; }
 
         public IList<Element> Elements
         {
@@ -479,7 +473,8 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// A renderer stand-in: writes one blank PNG, PixelSize wide and square, per view.
+        /// A renderer stand-in: writes one blank PNG, PixelSize wide and square, per view, named
+        /// FilePath without its extension, " - " and the view's name.
         /// </summary>
         public void ExportImage(ImageExportOptions options)
         {
@@ -489,9 +484,23 @@ namespace Autodesk.Revit.DB
             foreach (View view in views)
             {
                 using (System.Drawing.Bitmap image = new System.Drawing.Bitmap(options.PixelSize, options.PixelSize))
-                    image.Save(options.FilePath + " - " + view.Name + ".png", ImageFormat.Png);
+                    image.Save(Path.ChangeExtension(options.FilePath, null) + " - " + view.Name + ".png", ImageFormat.Png);
             }
         }
+    }
+
+    /// <summary>
+    /// A placed link: an element of this document whose LinkNode holds the linked document and
+    /// the transform that places it here.
+    /// </summary>
+    public class RevitLinkInstance : Element
+    {
+        public RevitLinkInstance(ElementId id, string name, LinkNode link) : base(id, name)
+        {
+            Link = link;
+        }
+
+        public LinkNode Link { get; private set; }
     }
 
     public class FilteredElementCollector : IEnumerable<Element>
@@ -523,6 +532,14 @@ namespace Autodesk.Revit.DB
     public class Transaction : IDisposable
     {
         public Transaction(Document document)
+        {
+        }
+
+        public void Start(string name)
+        {
+        }
+
+        public void Commit()
         {
         }
 

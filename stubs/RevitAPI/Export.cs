@@ -123,8 +123,9 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>
-        /// Model elements (not views, materials or assets) in order, then each linked document's
-        /// elements between OnLinkBegin and OnLinkEnd. Returns false once the context cancels.
+        /// Model elements (not views, materials or assets) in order, then each link instance, whose
+        /// linked document's elements come between OnLinkBegin and OnLinkEnd inside the instance's
+        /// OnElementBegin and OnElementEnd. Returns false once the context cancels.
         /// </summary>
         bool ExportElements(Document source)
         {
@@ -152,10 +153,15 @@ namespace Autodesk.Revit.DB
                 }
                 context.OnElementEnd(element.Id);
             }
-            foreach (LinkNode link in source.Links)
+            foreach (RevitLinkInstance instance in source.Elements.OfType<RevitLinkInstance>())
             {
-                bool canceled = context.OnLinkBegin(link) == RenderNodeAction.Proceed && !ExportElements(link.GetDocument());
-                context.OnLinkEnd(link);
+                bool canceled = false;
+                if (context.OnElementBegin(instance.Id) == RenderNodeAction.Proceed)
+                {
+                    canceled = context.OnLinkBegin(instance.Link) == RenderNodeAction.Proceed && !ExportElements(instance.Link.GetDocument());
+                    context.OnLinkEnd(instance.Link);
+                }
+                context.OnElementEnd(instance.Id);
                 if (canceled)
                     return false;
             }

@@ -7,7 +7,7 @@
 //                  "normals": [[x, y, z]], "distribution": "AtEachPoint|OnePerFace|OnEachFacet", "uvs": [[u, v]],
 //                  "transform": { "origin", "basisX", "basisY", "basisZ" }, "rpc": true,
 //                  "parameters": [{ "name", "storage": "Double|Integer|String|ElementId", "type": "YesNo", "value" }] }],
-//   "links": [{ "transform": {...}, "model": { a model without views } }],
+//   "links": [{ "id", "transform": {...}, "model": { a model without views } }],
 //   "views": [{ "name", "plan": true, "eye": [x, y, z], "forward": [x, y, z], "up": [x, y, z],
 //               "sectionBox": { "min", "max" }, "printable": false, "template": true }]
 // }
@@ -76,6 +76,7 @@ namespace RevitHost
 
         public class LinkData
         {
+            public int Id;
             public TransformData Transform = new TransformData();
             public ModelFile Model;
         }
@@ -158,7 +159,7 @@ namespace RevitHost
                 document.Add(element);
             }
             foreach (LinkData link in Links)
-                document.Links.Add(new LinkNode(link.Model.Build(folder), ToTransform(link.Transform)));
+                document.Add(new RevitLinkInstance(new ElementId(link.Id), link.Model.PathName, new LinkNode(link.Model.Build(folder), ToTransform(link.Transform))));
             foreach (ViewData data in Views)
             {
                 View view = data.Plan ? new View(new ElementId(nextId++), data.Name) : new View3D(new ElementId(nextId++), data.Name);

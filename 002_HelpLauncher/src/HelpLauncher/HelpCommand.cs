@@ -17,8 +17,8 @@ namespace HelpLauncher
         public Result Execute(Autodesk.Revit.UI.ExternalCommandData rvtCommand, ref string rvtPotentialMessage, Autodesk.Revit.DB.ElementSet rvtElementSet)
         {
             // The false argument is passed unchanged to the Help constructor.
-            UserInterface.Help helpManager = new UserInterface.Help(false);
-            helpManager.ShowDialog();
+            using (UserInterface.Help helpManager = new UserInterface.Help(false))
+                helpManager.ShowDialog();
 
             return Autodesk.Revit.UI.Result.Succeeded;
 

@@ -125,14 +125,18 @@ namespace MaterialData
             _Roughness = 0;
         }
         /// <summary>
-        /// Two records count as equal exactly when their hash codes match. Name, Tag, TexturePath,
-        /// ImageData, Labels and Order play no part in this.
+        /// Two records count as equal exactly when the fields that the hash code combines match.
+        /// Name, Tag, TexturePath, ImageData, Labels and Order play no part in this.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Equals(MaterialRecord  other)
         {
             if (other == null) { return false; }
-            if (GetHashCode() == other.GetHashCode())
+            if (Description == other.Description && SurfaceColor.Red == other.SurfaceColor.Red
+                && SurfaceColor.Green == other.SurfaceColor.Green && SurfaceColor.Blue == other.SurfaceColor.Blue
+                && Transparency == other.Transparency && Smoothness == other.Smoothness && Comment == other.Comment
+                && Luminosity == other.Luminosity && Brightness == other.Brightness && Reflectivity == other.Reflectivity
+                && Bumpiness == other.Bumpiness && Roughness == other.Roughness)
                 return true;
             else
                 return false;

@@ -41,6 +41,7 @@ namespace ModelExport
             #endregion
 
             #region 파트 writer
+            bool written = true;
             try
             {
                 foreach (KeyValuePair<string, List<VMPart>> kpair in rTree.rTree)
@@ -107,12 +108,12 @@ namespace ModelExport
                 wi.WriteMaterial(_mats);
             }
             catch (System.Exception)
-            { }
+            { written = false; }
             // Runs even when part or material writing failed, so a file is still saved and closed.
-            // The method always returns true.
+            // The method returns false when that writing failed.
             wi.SaveFile(false, false, _cams);
             wi.CloseOpenFiles();
-            return true;
+            return written;
         }
     }
 }

@@ -37,31 +37,34 @@ namespace RegistryPathScanner
 
             // The 32-bit registry view is read explicitly, whatever the bitness of the host
             // process.
-            HkLM = (RegistryKey)OpenBaseRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            HkLM = (RegistryKey)OpenRegistrySubKey(HkLM, LookupString(1954));
-            // If this first key is missing, the method returns before the second registry source
-            // is read.
-            if (HkLM == null) return;
-            subkeys = (String[])ListSubKeyNames(HkLM);
-            // The bound is re-read from the key on each pass and indexes the name array taken
-            // above.
-            for (int i = 0; i < GetSubKeyCount(HkLM); i++)
+            RegistryKey baseKey = (RegistryKey)OpenBaseRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
+            HkLM = (RegistryKey)OpenRegistrySubKey(baseKey, LookupString(1954));
+            CloseRegistryKey(baseKey);
+            // If this first key is missing, the second registry source is still read.
+            if (HkLM != null)
             {
-                Object subKey = OpenRegistrySubKey(HkLM, subkeys[i]);
-                String location = (String)GetRegistryValue(subKey, LookupString(2050));
-                if (location != null)
+                subkeys = (String[])ListSubKeyNames(HkLM);
+                // The bound is re-read from the key on each pass and indexes the name array taken
+                // above.
+                for (int i = 0; i < GetSubKeyCount(HkLM); i++)
                 {
-                    // ConcatPath joins the strings with no separator, so the appended text must
-                    // carry its own leading separator if one is needed.
-                    String path = (String)ConcatPath(GetParentDirectory(location), LookupString(2078));
-                    if (!libraryPaths.Contains(path)) libraryPaths.Add(path);
+                    Object subKey = OpenRegistrySubKey(HkLM, subkeys[i]);
+                    String location = (String)GetRegistryValue(subKey, LookupString(2050));
+                    if (location != null)
+                    {
+                        // ConcatPath joins the strings with no separator, so the appended text must
+                        // carry its own leading separator if one is needed.
+                        String path = (String)ConcatPath(GetParentDirectory(location), LookupString(2078));
+                        if (!libraryPaths.Contains(path)) libraryPaths.Add(path);
+                    }
+                    CloseRegistryKey(subKey);
                 }
-                CloseRegistryKey(subKey);
+                CloseRegistryKey(HkLM);
             }
-            CloseRegistryKey(HkLM);
 
-            HkLM = (RegistryKey)OpenBaseRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
-            HkLM = (RegistryKey)OpenRegistrySubKey(HkLM, LookupString(2126));
+            baseKey = (RegistryKey)OpenBaseRegistryKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry32);
+            HkLM = (RegistryKey)OpenRegistrySubKey(baseKey, LookupString(2126));
+            CloseRegistryKey(baseKey);
             if (HkLM == null) return;
             subkeys = (String[])ListSubKeyNames(HkLM);
             for (int i = 0; i < GetSubKeyCount(HkLM); i++)

@@ -314,28 +314,36 @@ namespace RevitExport
 
                         // When texturing is on, the record's Comment is treated as an image file
                         // path. The image is loaded and its bytes are kept in the cache, so each
-                        // material's file is read only once.
+                        // material's file is read only once. An image that cannot be read leaves
+                        // the material untextured.
                         if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.Comment))
                         {
-                            System.Drawing.Image image = System.Drawing.Image.FromFile(record.Comment);
-                            record.ImageData = ImageToBytes(image);
-                            // The texture type comes from the file extension, compared without
-                            // regard to case.
-                            if (System.IO.Path.GetExtension(record.Comment).ToLower() == GetResourceString(1816))
-                                record.TexturePath = GetResourceString(1828);
-                            else
-                                record.TexturePath = GetResourceString(1838);
+                            try
+                            {
+                                using (System.Drawing.Image image = System.Drawing.Image.FromFile(record.Comment))
+                                    record.ImageData = ImageToBytes(image);
+                                // The texture type comes from the file extension, compared without
+                                // regard to case.
+                                if (System.IO.Path.GetExtension(record.Comment).ToLower() == GetResourceString(1816))
+                                    record.TexturePath = GetResourceString(1828);
+                                else
+                                    record.TexturePath = GetResourceString(1838);
+                            }
+                            catch (Exception)
+                            {
+                                record.Comment = string.Empty;
+                            }
                         }
 
                         materialCache.Add(key, record);
                         currentMaterial = new VMMaterial();
                         currentMaterial.Name = materialName;
 
-                        // Transparency is read on a 0–255 scale and turned into opacity, and any
-                        // non-zero transparency then divides the result by four. For example, a
-                        // transparency of 51 gives 1 − 51/255 = 0.8, then 0.8 / 4 = 0.2; a
+                        // Transparency is read as a 0–100 percentage and turned into opacity, and
+                        // any non-zero transparency then divides the result by four. For example,
+                        // a transparency of 50 gives 1 − 50/100 = 0.5, then 0.5 / 4 = 0.125; a
                         // transparency of 0 stays fully opaque at 1.0.
-                        double alpha = 1d - record.Transparency / 255d;
+                        double alpha = 1d - record.Transparency / 100d;
                         if (record.Transparency > 0d)
                             alpha /= 4d;
                         currentMaterial.DiffuseColor = new VMColor(
@@ -362,8 +370,8 @@ namespace RevitExport
 
                         // Same opacity rule as for a new record, so a material gives the same
                         // alpha whether it comes from the cache or is built fresh. With a
-                        // transparency of 102, 1 − 0.4 = 0.6, divided by four gives 0.15.
-                        double alpha = 1d - record.Transparency / 255d;
+                        // transparency of 40, 1 − 0.4 = 0.6, divided by four gives 0.15.
+                        double alpha = 1d - record.Transparency / 100d;
                         if (record.Transparency > 0d)
                             alpha /= 4d;
                         currentMaterial.DiffuseColor = new VMColor(
@@ -511,17 +519,23 @@ namespace RevitExport
 
         public void AddSingleNormal(PolymeshTopology node, ref VMFace face, int accuracy)
         {
+            // Each facet's normal is given to its three corner points, so there is one normal per
+            // point; a point shared by facets keeps the normal of the last of them.
+            Point3D[] pointNormals = new Point3D[node.NumberOfPoints];
+            IList<PolymeshFacet> facets = node.GetFacets();
+            int facetIndex = 0;
             foreach (XYZ normal in node.GetNormals())
             {
-                // A single normal is written three times, one for each corner of a triangle.
-                for (int i = 0; i < 3; i++)
+                PolymeshFacet facet = facets[facetIndex++];
+                foreach (int i in new[] { facet.V1, facet.V2, facet.V3 })
                 {
-                    face.normals.Add(new Point3D(
+                    pointNormals[i] = new Point3D(
                         Math.Round(normal.X, accuracy),
                         Math.Round(normal.Y, accuracy),
-                        Math.Round(normal.Z, accuracy)));
+                        Math.Round(normal.Z, accuracy));
                 }
             }
+            face.normals.AddRange(pointNormals);
         }
 
         public void AddNormalsPerFacet(PolymeshTopology node, ref VMFace face, int accuracy)
@@ -562,9 +576,8 @@ namespace RevitExport
             {
                 if (isElementIncluded)
                 {
-                    // Links push a document and a transform together, and OnLinkEnd pops both. The
-                    // two stacks stay the same depth only while isElementIncluded has the same
-                    // value at the begin and end of a link.
+                    // Links push a document and a transform together, and OnLinkEnd pops both
+                    // when the linked document is on top, that is when they were pushed here.
                     documentStack.Push(node.GetDocument());
                     // The link transform is always pushed, even when it is identity, because
                     // OnLinkEnd always pops. This differs from instances, which push only a
@@ -583,11 +596,14 @@ namespace RevitExport
         {
             try
             {
-                if (isElementIncluded)
+                if (documentStack.Peek().Equals(node.GetDocument()))
                 {
                     documentStack.Pop();
                     transformStack.Pop();
                 }
+                // The linked elements replaced the link instance's own part; an empty one keeps
+                // its OnElementEnd from adding the last of them again.
+                currentPart = new VMPart(string.Empty);
             }
             catch
             {

@@ -66,7 +66,9 @@ namespace ThreeDViewExport
                 // result continues.
                 if (!ProductSettings.CommonSettings.getSettings.CheckBoxDontShowAtConvert)
                 {
-                    DialogResult res = new ProductSettingsDialog().ShowDialog();
+                    DialogResult res;
+                    using (ProductSettingsDialog settingsDialog = new ProductSettingsDialog())
+                        res = settingsDialog.ShowDialog();
                     if (res == System.Windows.Forms.DialogResult.Cancel ||
                         res == System.Windows.Forms.DialogResult.Abort)
                         return Autodesk.Revit.UI.Result.Failed;
@@ -143,20 +145,27 @@ namespace ThreeDViewExport
                         RevitSceneExporter exporter = new RevitSceneExporter(rvtCommand, rvtAssemblyPath);
                         CustomExporter customExporter = new CustomExporter(rvtDocument, exporter);
 
-                        // Export errors are swallowed, so the scene is still read back from
-                        // whatever the exporter collected.
+                        // An export error ends the command as Failed with its message, so no
+                        // partial scene is written.
                         try
                         {
                             customExporter.IncludeGeometricObjects = true;
                             RenderingSettings renderSettings = rvt3DView.GetRenderingSettings();
                             // The view's own rendering settings are written back to it unchanged
-                            // before the export.
-                            rvt3DView.SetRenderingSettings(renderSettings);
+                            // before the export, inside a transaction as the manual mode asks.
+                            using (Transaction transaction = new Transaction(rvtDocument))
+                            {
+                                transaction.Start("Export");
+                                rvt3DView.SetRenderingSettings(renderSettings);
+                                transaction.Commit();
+                            }
 
                             customExporter.Export(rvt3DView);
                         }
-                        catch
+                        catch (Exception ex)
                         {
+                            rvtPotentialMessage = ex.Message;
+                            return Autodesk.Revit.UI.Result.Failed;
                         }
                         finally
                         {
@@ -200,11 +209,12 @@ namespace ThreeDViewExport
                     }
                 }
                 // Reached after a success or a failure message alike; only exceptions and early
-                // exits return Failed.
+                // exits return Failed, an exception with its message.
                 return Autodesk.Revit.UI.Result.Succeeded;
             }
-            catch
+            catch (Exception ex)
             {
+                rvtPotentialMessage = ex.Message;
                 return Autodesk.Revit.UI.Result.Failed;
             }
         }

@@ -112,7 +112,7 @@ namespace ViewCameras
                         // Distance = 3·diag that is 2·atan(1/6) ≈ 0.330 rad.
                         var halfFov = (float) (2d * Math.Atan2(diag / 2, Distance));
                         // Radian-to-degree factor; 0.330 rad gives about 18.9°.
-                        var degreeFov = (57.32484f * halfFov);
+                        var degreeFov = (float)(180d / Math.PI * halfFov);
                         FieldOfView = degreeFov;
                     }
 

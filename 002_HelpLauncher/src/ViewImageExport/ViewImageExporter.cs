@@ -40,7 +40,8 @@ namespace ViewImageExport
         {
             using(Transaction t = new Transaction((Document) document))
             {
-                string fileName = Path.ChangeExtension("", ".png");
+                // Each image is named after this file and its view, inside the new folder.
+                string fileName = Path.ChangeExtension("View", ".png");
 
                 // Used when the configured quality is missing or not an integer, since any parse
                 // failure falls back to this value.

@@ -18,6 +18,7 @@ namespace VMCommonUtils
             {
                 ProductSettingsDialog settingsDialog = new ProductSettingsDialog();
                 System.Windows.Forms.DialogResult result = settingsDialog.ShowDialog();
+                settingsDialog.Dispose();
 
                 if (result == System.Windows.Forms.DialogResult.Abort || result == System.Windows.Forms.DialogResult.Cancel)
                 {
