@@ -4,11 +4,11 @@ namespace AssetScanner
     {
         /// <summary>
         /// Finds the texture asset in a material's rendering asset and stores its resolved bitmap
-        /// path as the record's Comment ("" when the file is not found); a material without a
+        /// path as the record's TexturePath ("" when the file is not found); a material without a
         /// texture leaves the record as it is.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void jIfY9ekJUU(MaterialData.MaterialRecord record, Autodesk.Revit.DB.Visual.Asset asset)
+        public void ReadTexturePath(MaterialData.MaterialRecord record, Autodesk.Revit.DB.Visual.Asset asset)
         {
             Autodesk.Revit.DB.Visual.Asset texture = FindAsset(asset);
             if (texture == null)
@@ -16,14 +16,14 @@ namespace AssetScanner
                 return;
             }
             object bitmap = FindProperty(texture, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap);
-            PushToStore(record, ResolveFilePath((string)GetStringValue(bitmap)));
+            SetRecordTexturePath(record, ResolveFilePath((string)GetStringValue(bitmap)));
         }
 
         /// <summary>
         /// A texture asset is one that holds the bitmap path property.
         /// </summary>
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        private bool jpTYvaZREW(Autodesk.Revit.DB.Visual.Asset asset)
+        private bool IsTextureAsset(Autodesk.Revit.DB.Visual.Asset asset)
         {
             return FindProperty(asset, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap) != null;
         }

@@ -118,7 +118,7 @@ namespace AssetScanner
                     Autodesk.Revit.DB.Visual.Asset asset = property as Autodesk.Revit.DB.Visual.Asset;
                     // The first asset accepted by this check is returned at once; otherwise its
                     // child properties are searched depth-first and the first match found wins.
-                    if (jpTYvaZREW(asset))
+                    if (IsTextureAsset(asset))
                     {
                         return asset;
                     }
@@ -337,15 +337,15 @@ namespace AssetScanner
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void PushToStore(object a, object o)
+        internal static void SetRecordTexturePath(object a, object o)
         {
-            ((MaterialData.MaterialRecord)a).Comment = (string)o;
+            ((MaterialData.MaterialRecord)a).TexturePath = (string)o;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static object PopFromStore(object a)
+        internal static object GetRecordTexturePath(object a)
         {
-            return ((MaterialData.MaterialRecord)a).Comment;
+            return ((MaterialData.MaterialRecord)a).TexturePath;
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
@@ -361,7 +361,7 @@ namespace AssetScanner
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        internal static void InsertIntoStore(object a, object o)
+        internal static void SetRecordTag(object a, object o)
         {
             ((MaterialData.MaterialRecord)a).Tag = (string)o;
         }

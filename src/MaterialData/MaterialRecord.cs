@@ -40,11 +40,11 @@ namespace MaterialData
             get { return _Smoothness; }
             set { _Smoothness = value; }
         }
-        private String _Comment;
-        public String Comment
+        private String _TexturePath;
+        public String TexturePath
         {
-            get { return _Comment; }
-            set { _Comment = value; }
+            get { return _TexturePath; }
+            set { _TexturePath = value; }
         }
         private String _Tag;
         public String Tag
@@ -58,11 +58,11 @@ namespace MaterialData
             get { return _ImageData; }
             set { _ImageData = value; }
         }
-        private String _TexturePath;
-        public String TexturePath
+        private String _TextureType;
+        public String TextureType
         {
-            get { return _TexturePath; }
-            set { _TexturePath = value; }
+            get { return _TextureType; }
+            set { _TextureType = value; }
         }
         private double _Luminosity;
         public double Luminosity
@@ -108,7 +108,7 @@ namespace MaterialData
         }
         /// <summary>
         /// Defaults are a mid grey (150,150,150) colour, full luminosity and brightness, and zero
-        /// for the other surface factors. Comment starts empty so hashing it does not throw.
+        /// for the other surface factors. TexturePath starts empty so hashing it does not throw.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MaterialRecord()
@@ -117,7 +117,7 @@ namespace MaterialData
             _SurfaceColor = new  Color(150, 150, 150);        
             _Transparency = 0;
             _Smoothness = 0.0;
-            _Comment = String.Empty;
+            _TexturePath = String.Empty;
             _Luminosity = 1.0;      
             _Brightness = 1.0;  
             _Reflectivity = 0;      
@@ -126,7 +126,7 @@ namespace MaterialData
         }
         /// <summary>
         /// Two records count as equal exactly when the fields that the hash code combines match.
-        /// Name, Tag, TexturePath, ImageData, Labels and Order play no part in this.
+        /// Name, Tag, TextureType, ImageData, Labels and Order play no part in this.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         public bool Equals(MaterialRecord  other)
@@ -134,7 +134,7 @@ namespace MaterialData
             if (other == null) { return false; }
             if (Description == other.Description && SurfaceColor.Red == other.SurfaceColor.Red
                 && SurfaceColor.Green == other.SurfaceColor.Green && SurfaceColor.Blue == other.SurfaceColor.Blue
-                && Transparency == other.Transparency && Smoothness == other.Smoothness && Comment == other.Comment
+                && Transparency == other.Transparency && Smoothness == other.Smoothness && TexturePath == other.TexturePath
                 && Luminosity == other.Luminosity && Brightness == other.Brightness && Reflectivity == other.Reflectivity
                 && Bumpiness == other.Bumpiness && Roughness == other.Roughness)
                 return true;
@@ -144,7 +144,7 @@ namespace MaterialData
         [MethodImpl(MethodImplOptions.NoInlining)]
         public override int GetHashCode()
         {
-            // Description and Comment must be non-null or this throws. Because the parts are
+            // Description and TexturePath must be non-null or this throws. Because the parts are
             // combined with XOR, equal parts cancel out. For the default grey, 150 ^ 150 ^ 150
             // leaves 150 from the colour.
             return Description.GetHashCode()
@@ -152,7 +152,7 @@ namespace MaterialData
                 ^ this.SurfaceColor.Green.GetHashCode()
                 ^ this.SurfaceColor.Blue.GetHashCode()
                 ^ this.Transparency.GetHashCode() ^ this.Smoothness.GetHashCode()
-                ^ Comment.GetHashCode() ^ this.Luminosity.GetHashCode()
+                ^ TexturePath.GetHashCode() ^ this.Luminosity.GetHashCode()
                 ^ this.Brightness.GetHashCode() ^ this.Reflectivity.GetHashCode()
                 ^ this.Bumpiness.GetHashCode() ^ this.Roughness.GetHashCode();
         }

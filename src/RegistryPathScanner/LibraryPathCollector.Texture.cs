@@ -7,16 +7,16 @@ namespace RegistryPathScanner
     {
         /// <summary>
         /// Finds the texture asset in a material's rendering asset and stores its resolved bitmap
-        /// path as the record's Comment ("" when the file is not found); a material without a
+        /// path as the record's TexturePath ("" when the file is not found); a material without a
         /// texture leaves the record as it is.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void s8VOEymSff(MaterialData.MaterialRecord a, Autodesk.Revit.DB.Visual.Asset o)
+        public void ReadTexturePath(MaterialData.MaterialRecord a, Autodesk.Revit.DB.Visual.Asset o)
         {
             Autodesk.Revit.DB.Visual.Asset texture = FindTextureAsset(o);
             if (texture == null) return;
             Object bitmap = FindPropertyByName(texture, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap);
-            AppendEntry(a, ResolveTexturePath((String)GetStringValue(bitmap)));
+            SetRecordTexturePath(a, ResolveTexturePath((String)GetStringValue(bitmap)));
         }
 
         /// <summary>

@@ -212,10 +212,10 @@ namespace RegistryPathScanner
         internal static object GetStringValue(object a) { return ((Autodesk.Revit.DB.Visual.AssetPropertyString)a).Value; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void AppendEntry(object a, object o) { ((MaterialData.MaterialRecord)a).Comment = (string)o; }
+        internal static void SetRecordTexturePath(object a, object o) { ((MaterialData.MaterialRecord)a).TexturePath = (string)o; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static object ReadEntry(object a) { return ((MaterialData.MaterialRecord)a).Comment; }
+        internal static object GetRecordTexturePath(object a) { return ((MaterialData.MaterialRecord)a).TexturePath; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static object GetFileNameOf(object a) { return System.IO.Path.GetFileName((string)a); }
@@ -224,7 +224,7 @@ namespace RegistryPathScanner
         internal static object ReplaceText(object a, object o, object s) { return ((string)a).Replace((string)o, (string)s); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static void RemoveEntry(object a, object o) { ((MaterialData.MaterialRecord)a).Tag = (string)o; }
+        internal static void SetRecordTag(object a, object o) { ((MaterialData.MaterialRecord)a).Tag = (string)o; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static Autodesk.Revit.DB.Visual.AssetPropertyType GetPropertyType(object a) { return ((Autodesk.Revit.DB.Visual.AssetProperty)a).Type; }

@@ -273,30 +273,30 @@ namespace RevitExport
                     {
                         value = CreateMaterialInfo(key);
                         materialName = value.Description.Replace("#", "[dz]");
-                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.Comment))
+                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TexturePath))
                         {
                             // The texture file is read and stored as bytes once, when the material
                             // is first seen. Later uses come from the cache. An image that cannot
                             // be read leaves the material untextured.
                             try
                             {
-                                using (Image image = Image.FromFile(value.Comment))
+                                using (Image image = Image.FromFile(value.TexturePath))
                                     value.ImageData = ImageToBytes(image);
                                 // The extension check is done in lower case. ".jpg" and ".jpeg"
                                 // are tagged jpg; any other extension is tagged png.
-                                string text = Path.GetExtension(value.Comment).ToLower();
+                                string text = Path.GetExtension(value.TexturePath).ToLower();
                                 if (text == ".jpg" || text == ".jpeg")
                                 {
-                                    value.TexturePath = "jpg";
+                                    value.TextureType = "jpg";
                                 }
                                 else
                                 {
-                                    value.TexturePath = "png";
+                                    value.TextureType = "png";
                                 }
                             }
                             catch (Exception)
                             {
-                                value.Comment = string.Empty;
+                                value.TexturePath = string.Empty;
                             }
                         }
                         materialCache.Add(key, value);
@@ -309,7 +309,7 @@ namespace RevitExport
                         materialName = value.Description.Replace("#", "[dz]");
                         currentMaterial = new VMMaterial();
                         currentMaterial.Name = materialName;
-                        currentMaterial.TexturePath = value.Comment;
+                        currentMaterial.TexturePath = value.TexturePath;
                     }
                     // Worked example for the alpha, from a 0-100 transparency: 0 gives 1.0, fully
                     // opaque. A value of 20 gives 1 - 20/100 = 0.8, and because it is above zero
@@ -324,11 +324,11 @@ namespace RevitExport
                     currentMaterial.DiffuseColor = vMColor;
                     // Texture data is attached on every call, both for new and for cached
                     // materials, but only when textures are turned on and a path exists.
-                    if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.Comment))
+                    if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TexturePath))
                     {
-                        currentMaterial.TexturePath = value.Comment;
+                        currentMaterial.TexturePath = value.TexturePath;
                         currentMaterial.TextureImageArr = value.ImageData;
-                        currentMaterial.TextureImageType = value.TexturePath;
+                        currentMaterial.TextureImageType = value.TextureType;
                     }
                 }
             }
@@ -358,7 +358,7 @@ namespace RevitExport
                     if (CommonSettings.getSettings.Texture && material.AppearanceAssetId != ElementId.InvalidElementId)
                     {
                         Asset asset = (item.GetElement(material.AppearanceAssetId) as AppearanceAssetElement).GetRenderingAsset();
-                        assetCollector.jIfY9ekJUU(materialInfo, asset);
+                        assetCollector.ReadTexturePath(materialInfo, asset);
                     }
                     break;
             }

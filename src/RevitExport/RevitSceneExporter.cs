@@ -312,26 +312,25 @@ namespace RevitExport
                         // strings as the file name in Start.
                         materialName = record.Description.Replace(GetResourceString(1788), GetResourceString(1794));
 
-                        // When texturing is on, the record's Comment is treated as an image file
-                        // path. The image is loaded and its bytes are kept in the cache, so each
-                        // material's file is read only once. An image that cannot be read leaves
+                        // When texturing is on, the image at the record's TexturePath is loaded and
+                        // its bytes are kept in the cache, so each material's file is read only once. An image that cannot be read leaves
                         // the material untextured.
-                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.Comment))
+                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.TexturePath))
                         {
                             try
                             {
-                                using (System.Drawing.Image image = System.Drawing.Image.FromFile(record.Comment))
+                                using (System.Drawing.Image image = System.Drawing.Image.FromFile(record.TexturePath))
                                     record.ImageData = ImageToBytes(image);
                                 // The texture type comes from the file extension, compared without
                                 // regard to case.
-                                if (System.IO.Path.GetExtension(record.Comment).ToLower() == GetResourceString(1816))
-                                    record.TexturePath = GetResourceString(1828);
+                                if (System.IO.Path.GetExtension(record.TexturePath).ToLower() == GetResourceString(1816))
+                                    record.TextureType = GetResourceString(1828);
                                 else
-                                    record.TexturePath = GetResourceString(1838);
+                                    record.TextureType = GetResourceString(1838);
                             }
                             catch (Exception)
                             {
-                                record.Comment = string.Empty;
+                                record.TexturePath = string.Empty;
                             }
                         }
 
@@ -352,11 +351,11 @@ namespace RevitExport
                             record.SurfaceColor.Blue / 255f,
                             (float)alpha);
 
-                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.Comment))
+                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.TexturePath))
                         {
-                            currentMaterial.TexturePath = record.Comment;
+                            currentMaterial.TexturePath = record.TexturePath;
                             currentMaterial.TextureImageArr = record.ImageData;
-                            currentMaterial.TextureImageType = record.TexturePath;
+                            currentMaterial.TextureImageType = record.TextureType;
                         }
                     }
                     else
@@ -366,7 +365,7 @@ namespace RevitExport
                         materialName = record.Description.Replace(GetResourceString(1788), GetResourceString(1794));
                         currentMaterial = new VMMaterial();
                         currentMaterial.Name = materialName;
-                        currentMaterial.TexturePath = record.Comment;
+                        currentMaterial.TexturePath = record.TexturePath;
 
                         // Same opacity rule as for a new record, so a material gives the same
                         // alpha whether it comes from the cache or is built fresh. With a
@@ -380,11 +379,11 @@ namespace RevitExport
                             record.SurfaceColor.Blue / 255f,
                             (float)alpha);
 
-                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.Comment))
+                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.TexturePath))
                         {
-                            currentMaterial.TexturePath = record.Comment;
+                            currentMaterial.TexturePath = record.TexturePath;
                             currentMaterial.TextureImageArr = record.ImageData;
-                            currentMaterial.TextureImageType = record.TexturePath;
+                            currentMaterial.TextureImageType = record.TextureType;
                         }
                     }
                 }
@@ -416,7 +415,7 @@ namespace RevitExport
                 {
                     Autodesk.Revit.DB.Visual.Asset asset =
                         (sourceDocument.GetElement(material.AppearanceAssetId) as AppearanceAssetElement).GetRenderingAsset();
-                    pathCollector.s8VOEymSff(record, asset);
+                    pathCollector.ReadTexturePath(record, asset);
                 }
             }
 
