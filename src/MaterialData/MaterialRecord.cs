@@ -113,7 +113,7 @@ namespace MaterialData
         [MethodImpl(MethodImplOptions.NoInlining)]
         public MaterialRecord()
         {           
-            _Description = (string)Localization.StringTable.GetString(1918);
+            _Description = Localization.StringTable.GetString(1918);
             _SurfaceColor = new  Color(150, 150, 150);        
             _Transparency = 0;
             _Smoothness = 0.0;

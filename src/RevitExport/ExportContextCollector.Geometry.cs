@@ -39,31 +39,31 @@ namespace RevitExport
         /// </summary>
         private void ExportMesh(Mesh mesh)
         {
-            VMFace vMFace = new VMFace();
+            VMFace face = new VMFace();
             int accuracy = CommonSettings.getSettings.Accuracy;
             foreach (XYZ point in mesh.Vertices)
             {
-                XYZ xYZ = transformStack.Peek().OfPoint(point);
-                vMFace.vertices.Add(new Point3D((float)Math.Round(xYZ.X, accuracy), (float)Math.Round(xYZ.Y, accuracy), (float)Math.Round(xYZ.Z, accuracy)));
+                XYZ transformed = transformStack.Peek().OfPoint(point);
+                face.vertices.Add(new Point3D((float)Math.Round(transformed.X, accuracy), (float)Math.Round(transformed.Y, accuracy), (float)Math.Round(transformed.Z, accuracy)));
             }
             for (int i = 0; i < mesh.NumTriangles; i++)
             {
                 MeshTriangle triangle = mesh.get_Triangle(i);
-                vMFace.indices.Add((int)triangle.get_Index(0));
-                vMFace.indices.Add((int)triangle.get_Index(1));
-                vMFace.indices.Add((int)triangle.get_Index(2));
+                face.indices.Add((int)triangle.get_Index(0));
+                face.indices.Add((int)triangle.get_Index(1));
+                face.indices.Add((int)triangle.get_Index(2));
             }
-            if (vMFace.vertices.Count <= 0)
+            if (face.vertices.Count <= 0)
             {
                 return;
             }
-            SetDefaultMaterialColor(ref vMFace);
-            if (!materials.Contains(vMFace.faceMaterial))
+            SetDefaultMaterialColor(ref face);
+            if (!materials.Contains(face.faceMaterial))
             {
-                materials.Add(vMFace.faceMaterial);
+                materials.Add(face.faceMaterial);
             }
-            vMFace.materialIndex = materials.IndexOf(vMFace.faceMaterial);
-            currentPart.AddFace(vMFace);
+            face.materialIndex = materials.IndexOf(face.faceMaterial);
+            currentPart.AddFace(face);
             boundingBox.UpdateBoundingBox(currentPart);
         }
     }

@@ -192,7 +192,7 @@ namespace RevitExport
             // category or category name go under the "Empty" key.
             if (isProcessing && currentPart.faceList.Count > 0)
             {
-                List<VMPart> value;
+                List<VMPart> parts;
                 string key;
                 Element element = documentStack.Peek().GetElement(elementId);
                 if (element.Category != null && !string.IsNullOrEmpty(element.Category.Name))
@@ -208,14 +208,14 @@ namespace RevitExport
                 // list, and later parts append to it.
                 if (revTree.rTree.ContainsKey(key))
                 {
-                    revTree.rTree.TryGetValue(key, out value);
-                    value.Add(currentPart);
+                    revTree.rTree.TryGetValue(key, out parts);
+                    parts.Add(currentPart);
                 }
                 else
                 {
-                    value = new List<VMPart>();
-                    value.Add(currentPart);
-                    revTree.rTree.Add(key, value);
+                    parts = new List<VMPart>();
+                    parts.Add(currentPart);
+                    revTree.rTree.Add(key, parts);
                 }
             }
             // The flag is reset here so that a skipped element does not carry its state into the
@@ -263,72 +263,69 @@ namespace RevitExport
             {
                 if (isProcessing)
                 {
-                    double num;
-                    VMColor vMColor;
-                    MaterialRecord value = null;
+                    MaterialRecord record = null;
                     // The cache key pairs the current document with the material id, because a
                     // linked document can use the same ElementId for a different material.
                     Tuple<Document, ElementId> key = new Tuple<Document, ElementId>(documentStack.Peek(), node.MaterialId);
                     if (!materialCache.ContainsKey(key))
                     {
-                        value = CreateMaterialInfo(key);
-                        materialName = value.Description.Replace("#", "[dz]");
-                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TexturePath))
+                        record = CreateMaterialInfo(key);
+                        materialName = record.Description.Replace("#", "[dz]");
+                        if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.TexturePath))
                         {
                             // The texture file is read and stored as bytes once, when the material
                             // is first seen. Later uses come from the cache. An image that cannot
                             // be read leaves the material untextured.
                             try
                             {
-                                using (Image image = Image.FromFile(value.TexturePath))
-                                    value.ImageData = ImageToBytes(image);
+                                using (Image image = Image.FromFile(record.TexturePath))
+                                    record.ImageData = ImageToBytes(image);
                                 // The extension check is done in lower case. ".jpg" and ".jpeg"
                                 // are tagged jpg; any other extension is tagged png.
-                                string text = Path.GetExtension(value.TexturePath).ToLower();
-                                if (text == ".jpg" || text == ".jpeg")
+                                string extension = Path.GetExtension(record.TexturePath).ToLower();
+                                if (extension == ".jpg" || extension == ".jpeg")
                                 {
-                                    value.TextureType = "jpg";
+                                    record.TextureType = "jpg";
                                 }
                                 else
                                 {
-                                    value.TextureType = "png";
+                                    record.TextureType = "png";
                                 }
                             }
                             catch (Exception)
                             {
-                                value.TexturePath = string.Empty;
+                                record.TexturePath = string.Empty;
                             }
                         }
-                        materialCache.Add(key, value);
+                        materialCache.Add(key, record);
                         currentMaterial = new VMMaterial();
                         currentMaterial.Name = materialName;
                     }
                     else
                     {
-                        materialCache.TryGetValue(key, out value);
-                        materialName = value.Description.Replace("#", "[dz]");
+                        materialCache.TryGetValue(key, out record);
+                        materialName = record.Description.Replace("#", "[dz]");
                         currentMaterial = new VMMaterial();
                         currentMaterial.Name = materialName;
-                        currentMaterial.TexturePath = value.TexturePath;
+                        currentMaterial.TexturePath = record.TexturePath;
                     }
                     // Worked example for the alpha, from a 0-100 transparency: 0 gives 1.0, fully
                     // opaque. A value of 20 gives 1 - 20/100 = 0.8, and because it is above zero
                     // this is then divided by 4, giving 0.2. So any non-zero value drops the alpha
                     // below 0.25.
-                    num = 1.0 - value.Transparency / 100.0;
-                    if (value.Transparency > 0.0)
+                    double alpha = 1.0 - record.Transparency / 100.0;
+                    if (record.Transparency > 0.0)
                     {
-                        num /= 4.0;
+                        alpha /= 4.0;
                     }
-                    vMColor = new VMColor(value.SurfaceColor.Red / 255f, value.SurfaceColor.Green / 255f, value.SurfaceColor.Blue / 255f, (float)num);
-                    currentMaterial.DiffuseColor = vMColor;
+                    currentMaterial.DiffuseColor = new VMColor(record.SurfaceColor.Red / 255f, record.SurfaceColor.Green / 255f, record.SurfaceColor.Blue / 255f, (float)alpha);
                     // Texture data is attached on every call, both for new and for cached
                     // materials, but only when textures are turned on and a path exists.
-                    if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(value.TexturePath))
+                    if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.TexturePath))
                     {
-                        currentMaterial.TexturePath = value.TexturePath;
-                        currentMaterial.TextureImageArr = value.ImageData;
-                        currentMaterial.TextureImageType = value.TextureType;
+                        currentMaterial.TexturePath = record.TexturePath;
+                        currentMaterial.TextureImageArr = record.ImageData;
+                        currentMaterial.TextureImageType = record.TextureType;
                     }
                 }
             }
@@ -339,10 +336,10 @@ namespace RevitExport
 
         private MaterialRecord CreateMaterialInfo(Tuple<Document, ElementId> key)
         {
-            Document item = key.Item1;
-            ElementId item2 = key.Item2;
+            Document sourceDocument = key.Item1;
+            ElementId materialId = key.Item2;
             MaterialRecord materialInfo = new MaterialRecord();
-            switch (item.GetElement(item2))
+            switch (sourceDocument.GetElement(materialId))
             {
                 // Ids that are not a valid Material return an info object with no values set.
                 case Material material when material.IsValidObject:
@@ -357,7 +354,7 @@ namespace RevitExport
                     // used only to collect texture paths.
                     if (CommonSettings.getSettings.Texture && material.AppearanceAssetId != ElementId.InvalidElementId)
                     {
-                        Asset asset = (item.GetElement(material.AppearanceAssetId) as AppearanceAssetElement).GetRenderingAsset();
+                        Asset asset = (sourceDocument.GetElement(material.AppearanceAssetId) as AppearanceAssetElement).GetRenderingAsset();
                         assetCollector.ReadTexturePath(materialInfo, asset);
                     }
                     break;
@@ -378,84 +375,58 @@ namespace RevitExport
                 {
                     return;
                 }
-                bool flag = false;
+                bool useUvs = false;
                 if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(currentMaterial.TexturePath))
                 {
-                    flag = true;
+                    useUvs = true;
                 }
-                VMFace vMFace = new VMFace();
+                VMFace face = new VMFace();
                 int accuracy = CommonSettings.getSettings.Accuracy;
                 foreach (XYZ point in polymesh.GetPoints())
                 {
                     // Points are mapped into model space through the top of the transform stack.
                     // For the identity transform the original point is used as is.
-                    XYZ xYZ = transformStack.Peek().IsIdentity ? point : transformStack.Peek().OfPoint(point);
-                    if (xYZ != null)
+                    XYZ transformed = transformStack.Peek().IsIdentity ? point : transformStack.Peek().OfPoint(point);
+                    if (transformed != null)
                     {
-                        vMFace.vertices.Add(new Point3D((float)Math.Round(xYZ.X, accuracy), (float)Math.Round(xYZ.Y, accuracy), (float)Math.Round(xYZ.Z, accuracy)));
+                        face.vertices.Add(new Point3D((float)Math.Round(transformed.X, accuracy), (float)Math.Round(transformed.Y, accuracy), (float)Math.Round(transformed.Z, accuracy)));
                     }
                 }
                 // This is else-if: a textured face gets UVs but never normals, even when normals
                 // are turned on.
-                if (flag)
+                if (useUvs)
                 {
-                    IEnumerator<UV> enumerator2 = polymesh.GetUVs().GetEnumerator();
-                    try
+                    foreach (UV uv in polymesh.GetUVs())
                     {
-                        while (enumerator2.MoveNext())
-                        {
-                            UV uv = enumerator2.Current;
-                            vMFace.uvList.Add(new VMUVPoint((float)Math.Round(uv.U, accuracy), (float)Math.Round(uv.V, accuracy)));
-                        }
-                    }
-                    finally
-                    {
-                        if (enumerator2 != null)
-                        {
-                            enumerator2.Dispose();
-                        }
+                        face.uvList.Add(new VMUVPoint((float)Math.Round(uv.U, accuracy), (float)Math.Round(uv.V, accuracy)));
                     }
                 }
                 else if (CommonSettings.getSettings.Normals)
                 {
-                    // The helper that is chosen decides how many normals the face receives, so the
-                    // counts depend on that helper as written, not on what the enum name suggests.
                     if (polymesh.DistributionOfNormals == DistributionOfNormals.AtEachPoint)
                     {
-                        AddPerFaceNormals(polymesh, ref vMFace, accuracy);
+                        AddNormalsAtEachPoint(polymesh, ref face, accuracy);
                     }
                     else if (polymesh.DistributionOfNormals == DistributionOfNormals.OnEachFacet)
                     {
-                        AddPerPointNormals(polymesh, ref vMFace, accuracy);
+                        AddNormalsOnEachFacet(polymesh, ref face, accuracy);
                     }
                     else if (polymesh.DistributionOfNormals == DistributionOfNormals.OnePerFace)
                     {
-                        AddUniformNormals(polymesh, ref vMFace, accuracy);
+                        AddUniformNormals(polymesh, ref face, accuracy);
                     }
                 }
-                IEnumerator<PolymeshFacet> enumerator6 = polymesh.GetFacets().GetEnumerator();
-                try
+                foreach (PolymeshFacet facet in polymesh.GetFacets())
                 {
-                    while (enumerator6.MoveNext())
-                    {
-                        PolymeshFacet polymeshFacet = enumerator6.Current;
-                        // Each facet adds three indices, so the index list is a flat triangle list
-                        // pointing into vertices.
-                        vMFace.indices.Add(polymeshFacet.V1);
-                        vMFace.indices.Add(polymeshFacet.V2);
-                        vMFace.indices.Add(polymeshFacet.V3);
-                    }
-                }
-                finally
-                {
-                    if (enumerator6 != null)
-                    {
-                        enumerator6.Dispose();
-                    }
+                    // Each facet adds three indices, so the index list is a flat triangle list
+                    // pointing into vertices.
+                    face.indices.Add(facet.V1);
+                    face.indices.Add(facet.V2);
+                    face.indices.Add(facet.V3);
                 }
                 // A face with no vertices is dropped before it touches the material list or the
                 // bounding box.
-                if (vMFace.vertices.Count <= 0)
+                if (face.vertices.Count <= 0)
                 {
                     return;
                 }
@@ -465,9 +436,9 @@ namespace RevitExport
                 {
                     materials.Add(currentMaterial);
                 }
-                vMFace.materialIndex = materials.IndexOf(currentMaterial);
-                vMFace.faceMaterial = currentMaterial;
-                currentPart.AddFace(vMFace);
+                face.materialIndex = materials.IndexOf(currentMaterial);
+                face.faceMaterial = currentMaterial;
+                currentPart.AddFace(face);
                 // The bounding box grows after each face is added, so it covers every face
                 // collected so far.
                 boundingBox.UpdateBoundingBox(currentPart);
@@ -477,7 +448,7 @@ namespace RevitExport
             }
         }
 
-        public void AddPerFaceNormals(PolymeshTopology polymesh, ref VMFace face, int accuracy)
+        public void AddNormalsAtEachPoint(PolymeshTopology polymesh, ref VMFace face, int accuracy)
         {
             foreach (XYZ normal in polymesh.GetNormals())
             {
@@ -485,7 +456,7 @@ namespace RevitExport
             }
         }
 
-        public void AddPerPointNormals(PolymeshTopology polymesh, ref VMFace face, int accuracy)
+        public void AddNormalsOnEachFacet(PolymeshTopology polymesh, ref VMFace face, int accuracy)
         {
             Point3D[] pointNormals = new Point3D[polymesh.NumberOfPoints];
             IList<PolymeshFacet> facets = polymesh.GetFacets();
@@ -506,13 +477,11 @@ namespace RevitExport
         {
             // The single normal at index 0 is repeated once per point, giving one normal per
             // vertex.
-            int num = polymesh.NumberOfPoints;
-            XYZ item = polymesh.GetNormal(0);
-            int num2 = 0;
-            while (num2 < num)
+            int pointCount = polymesh.NumberOfPoints;
+            XYZ normal = polymesh.GetNormal(0);
+            for (int i = 0; i < pointCount; i++)
             {
-                face.normals.Add(new Point3D(Math.Round(item.X, accuracy), Math.Round(item.Y, accuracy), Math.Round(item.Z, accuracy)));
-                num2++;
+                face.normals.Add(new Point3D(Math.Round(normal.X, accuracy), Math.Round(normal.Y, accuracy), Math.Round(normal.Z, accuracy)));
             }
         }
 

@@ -446,7 +446,7 @@ namespace RevitExport
                             ? point
                             : transformStack.Peek().OfPoint(point);
 
-                        if ((object)transformed != null)
+                        if (transformed != null)
                         {
                             // Coordinates are rounded to the configured number of decimal places
                             // and then narrowed to float.
@@ -474,9 +474,9 @@ namespace RevitExport
                         if (node.DistributionOfNormals == DistributionOfNormals.AtEachPoint)
                             AddNormalsAtEachPoint(node, ref face, accuracy);
                         else if (node.DistributionOfNormals == DistributionOfNormals.OnEachFacet)
-                            AddSingleNormal(node, ref face, accuracy);
+                            AddNormalsOnEachFacet(node, ref face, accuracy);
                         else if (node.DistributionOfNormals == DistributionOfNormals.OnePerFace)
-                            AddNormalsPerFacet(node, ref face, accuracy);
+                            AddUniformNormals(node, ref face, accuracy);
                     }
 
                     foreach (PolymeshFacet facet in node.GetFacets())
@@ -516,7 +516,7 @@ namespace RevitExport
             }
         }
 
-        public void AddSingleNormal(PolymeshTopology node, ref VMFace face, int accuracy)
+        public void AddNormalsOnEachFacet(PolymeshTopology node, ref VMFace face, int accuracy)
         {
             // Each facet's normal is given to its three corner points, so there is one normal per
             // point; a point shared by facets keeps the normal of the last of them.
@@ -537,7 +537,7 @@ namespace RevitExport
             face.normals.AddRange(pointNormals);
         }
 
-        public void AddNormalsPerFacet(PolymeshTopology node, ref VMFace face, int accuracy)
+        public void AddUniformNormals(PolymeshTopology node, ref VMFace face, int accuracy)
         {
             // One normal, taken at index 0, is repeated for every point, so the normal count
             // matches the vertex count.
@@ -659,7 +659,7 @@ namespace RevitExport
 
         static string GetResourceString(int id)
         {
-            return (string)StringTable.GetString(id);
+            return StringTable.GetString(id);
         }
     }
 }
