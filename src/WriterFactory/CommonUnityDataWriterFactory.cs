@@ -57,23 +57,18 @@ namespace WriterFactory
         {
             string directoryName = Path.GetDirectoryName(iOutputFilePath);
             string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(iOutputFilePath);
-            string text = Path.Combine(directoryName, fileNameWithoutExtension);
-            Directory.CreateDirectory(text);
+            string folder = Path.Combine(directoryName, fileNameWithoutExtension);
+            Directory.CreateDirectory(folder);
             // Output goes into a folder named after the output file. ChangeExtension replaces only
             // the last extension. Example: C:\out\model.json gives C:\out\model\model.vertex.bin,
             // model.vertex.index.bin, model.vertex.json and model.vertex.normals.bin.
-            text = Path.Combine(text, fileNameWithoutExtension + ".vertex.bin");
-            FileStream output = new FileStream(text, FileMode.Create);
-            meshDataFileWriter = new BinaryWriter(output);
-            string text2 = Path.ChangeExtension(text, ".index.bin");
-            FileStream output2 = new FileStream(text2, FileMode.Create);
-            indexWriter = new BinaryWriter(output2);
-            meshDataFilePath = Path.ChangeExtension(text, ".json");
+            string vertexFilePath = Path.Combine(folder, fileNameWithoutExtension + ".vertex.bin");
+            meshDataFileWriter = new BinaryWriter(new FileStream(vertexFilePath, FileMode.Create));
+            indexWriter = new BinaryWriter(new FileStream(Path.ChangeExtension(vertexFilePath, ".index.bin"), FileMode.Create));
+            meshDataFilePath = Path.ChangeExtension(vertexFilePath, ".json");
             if (CommonSettings.getSettings.Normals)
             {
-                string text4 = Path.ChangeExtension(text, ".normals.bin");
-                FileStream output4 = new FileStream(text4, FileMode.Create);
-                normalsWriter = new BinaryWriter(output4);
+                normalsWriter = new BinaryWriter(new FileStream(Path.ChangeExtension(vertexFilePath, ".normals.bin"), FileMode.Create));
             }
             exportVerticesCount = iGlobalVerticesCount;
             scaleFactor = iUnitScaleFactor;
@@ -106,18 +101,18 @@ namespace WriterFactory
                         // Faces of a part not yet merged that have no indices are rebuilt through
                         // ShareFaceVerticeMap. Faces that already have indices, and every face of
                         // a merged part, are used as they are.
-                        VMFace vMFace = ((!iPart.IsMerged && iPart.faceList[i].indices.Count <= 0) ? new VMFace(VMFace.ShareFaceVerticeMap(iPart.faceList[i])) : iPart.faceList[i]);
+                        VMFace face = ((!iPart.IsMerged && iPart.faceList[i].indices.Count <= 0) ? new VMFace(VMFace.ShareFaceVerticeMap(iPart.faceList[i])) : iPart.faceList[i]);
                         // The rebuilt face is stored back because the index pass below reads
                         // iPart.faceList again and must see the same vertices and indices that
                         // were written here.
-                        iPart.faceList[i] = vMFace;
-                        if (vMFace.vertices.Count < 1)
+                        iPart.faceList[i] = face;
+                        if (face.vertices.Count < 1)
                         {
                             continue;
                         }
-                        foreach (Point3D vertex in vMFace.vertices)
+                        foreach (Point3D vertex in face.vertices)
                         {
-                            Matrix3D iTransform = vMFace.Transformation;
+                            Matrix3D iTransform = face.Transformation;
                             Point3D iPt = iTransform.Transform(vertex);
                             // Scaling is applied after the face transformation, so the transform
                             // works in model units.
@@ -193,9 +188,9 @@ namespace WriterFactory
                         exportVerticesCount += face.vertices.Count;
                     }
                 }
-                catch (Exception ex2)
+                catch (Exception ex)
                 {
-                    MessageBox.Show("Error: " + ex2.Message + ".", "Error");
+                    MessageBox.Show("Error: " + ex.Message + ".", "Error");
                 }
                 // faceList[0] throws on a part with no faces. The outer catch then shows a
                 // message, no entry is added, partIndex stays the same and the method still
@@ -209,9 +204,9 @@ namespace WriterFactory
                 // not rebuilt.
                 iPart.IsMerged = true;
             }
-            catch (Exception ex3)
+            catch (Exception ex)
             {
-                MessageBox.Show("Error while exporting part: " + ex3.Message + ".", "Error");
+                MessageBox.Show("Error while exporting part: " + ex.Message + ".", "Error");
             }
             return 1;
         }
@@ -263,13 +258,11 @@ namespace WriterFactory
             {
                 normalsWriter.Close();
             }
-            JObject value2 = new JObject(new JProperty("gameObjects", m_GameObjectList), new JProperty("cameras", m_Cameras), new JProperty("parts", m_PartsJsonObjectList), new JProperty("materials", m_Materials));
-            JsonSerializerSettings jsonSerializerSettings = new JsonSerializerSettings();
-            jsonSerializerSettings.Formatting = Formatting.Indented;
-            JsonSerializerSettings settings = jsonSerializerSettings;
-            string value = JsonConvert.SerializeObject(value2, settings);
+            JObject json = new JObject(new JProperty("gameObjects", m_GameObjectList), new JProperty("cameras", m_Cameras), new JProperty("parts", m_PartsJsonObjectList), new JProperty("materials", m_Materials));
+            JsonSerializerSettings settings = new JsonSerializerSettings();
+            settings.Formatting = Formatting.Indented;
             // WriteAllText replaces any existing JSON file at this path.
-            File.WriteAllText(meshDataFilePath, value);
+            File.WriteAllText(meshDataFilePath, JsonConvert.SerializeObject(json, settings));
             return 1;
         }
     }
