@@ -73,9 +73,9 @@ namespace Revit_ARVR.Tests
         {
             string path = Model.TempPath(".json");
             File.WriteAllText(path, "{}");
-            Assert.False(BaseUnknown.isFileLocked(path));
+            Assert.False(FileLock.isFileLocked(path));
             using (File.Open(path, FileMode.Open, FileAccess.Read, FileShare.None))
-                Assert.True(BaseUnknown.isFileLocked(path));
+                Assert.True(FileLock.isFileLocked(path));
         }
     }
 }

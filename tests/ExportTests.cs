@@ -51,9 +51,9 @@ namespace Revit_ARVR.Tests
             RevTree rTree = exporter.GetRevTree(ref bbox);
             WriterFactoryInterface writerFactory = new CommonUnityDataWriterFactory { FilePath = output, OutputType = ProductInfocs.ProductName.Revit };
             CommonSettings.getSettings.Y_Z_Flip = true;
-            List<View3D> renderOptions = new FilteredElementCollector(rvtDocument).OfClass(typeof(View3D)).Cast<View3D>().Where(v => !v.IsTemplate && v.CanBePrinted).ToList();
+            List<View3D> views3D = new FilteredElementCollector(rvtDocument).OfClass(typeof(View3D)).Cast<View3D>().Where(v => !v.IsTemplate && v.CanBePrinted).ToList();
             ViewImageExporter viewImageExporter = new ViewImageExporter();
-            viewImageExporter.BuildCameras(renderOptions, rvtDocument, bbox);
+            viewImageExporter.BuildCameras(views3D, rvtDocument, bbox);
             // A culture with a decimal comma must not reach the numbers written.
             CultureInfo culture = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo("de-DE");

@@ -29,17 +29,17 @@ namespace Revit_Common
             {
                 Type FormatOptions = type[0];
 
-                object[] indexer = new object[] { doc };
+                object[] arguments = new object[] { doc };
 
                 // The method is looked up by the runtime type of the document, so its signature
                 // must match that type exactly.
-                Type[] typeArray = indexer.Select(w => w.GetType()).ToArray();
+                Type[] typeArray = arguments.Select(w => w.GetType()).ToArray();
 
                 MethodInfo methodInfo = FormatOptions.GetMethod("CalculateVolumeArea", typeArray);
-                var instanceGetRoomCategory = methodInfo.Invoke(null, indexer);
+                var areaVolumeSettings = methodInfo.Invoke(null, arguments);
 
-                PropertyInfo propertyInfo = instanceGetRoomCategory.GetType().GetProperty("CalculateVolumeAndArea");
-                propertyInfo.SetValue(instanceGetRoomCategory, value, null);
+                PropertyInfo propertyInfo = areaVolumeSettings.GetType().GetProperty("CalculateVolumeAndArea");
+                propertyInfo.SetValue(areaVolumeSettings, value, null);
             }
             else
             {

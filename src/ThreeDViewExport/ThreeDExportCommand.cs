@@ -51,9 +51,6 @@ namespace ThreeDViewExport
 
                 Document rvtDocument = rvtCommand.Application.ActiveUIDocument.Document;
 
-                Autodesk.Revit.UI.UIApplication uiApp = rvtCommand.Application;
-                Autodesk.Revit.ApplicationServices.Application rvtApp = uiApp.Application;
-
                 // The document is dereferenced only after this check, so nothing reaches PathName
                 // with a null document.
                 if (rvtDocument == null)
@@ -92,25 +89,23 @@ namespace ThreeDViewExport
                     // is ignored.
                     DeleteAllFilesInDir(LookupString(342));
 
-                    string rvtAssemblyPath;
+                    string exportPath;
                     if (!string.IsNullOrEmpty(saveFile.FileName))
                     {
-                        rvtAssemblyPath = saveFile.FileName;
+                        exportPath = saveFile.FileName;
                         // Overwriting a file that another process holds open is refused before any
                         // export work starts.
                         if (File.Exists(saveFile.FileName) &&
-                            UserInterface.BaseUnknown.isFileLocked(saveFile.FileName))
+                            UserInterface.FileLock.isFileLocked(saveFile.FileName))
                         {
                             string message = LookupString(360);
                             System.Windows.Forms.MessageBox.Show(message);
                             return Autodesk.Revit.UI.Result.Failed;
                         }
 
-                        string directory1st = Path.GetDirectoryName(rvtAssemblyPath);
-
                         // Only printable, non-template 3D views are kept; the same list later
                         // supplies the camera views.
-                        List<View3D> renderOptions = new List<View3D>(new FilteredElementCollector(rvtDocument)
+                        List<View3D> views3D = new List<View3D>(new FilteredElementCollector(rvtDocument)
                                             .OfClass(typeof(View3D)).Cast<View3D>()
                                             .Where(view => !view.IsTemplate && view.CanBePrinted));
 
@@ -119,7 +114,7 @@ namespace ThreeDViewExport
                         // leaves the view null.
                         try
                         {
-                            rvt3DView = renderOptions.First<View3D>(s => s.Name == LookupString(1890));
+                            rvt3DView = views3D.First<View3D>(s => s.Name == LookupString(1890));
                         }
                         catch (Exception)
                         { 
@@ -142,7 +137,7 @@ namespace ThreeDViewExport
                             }
                         }
                         
-                        RevitSceneExporter exporter = new RevitSceneExporter(rvtCommand, rvtAssemblyPath);
+                        RevitSceneExporter exporter = new RevitSceneExporter(rvtCommand, exportPath);
                         CustomExporter customExporter = new CustomExporter(rvtDocument, exporter);
 
                         // An export error ends the command as Failed with its message, so no
@@ -192,7 +187,7 @@ namespace ThreeDViewExport
                         ProductSettings.CommonSettings.getSettings.Y_Z_Flip = true;
 
                         ViewImageExporter viewImageExporter = new ViewImageExporter();
-                        viewImageExporter.BuildCameras(renderOptions, rvtDocument, bbox);
+                        viewImageExporter.BuildCameras(views3D, rvtDocument, bbox);
                         if (converter.ExportModel(rTree, exporter.GetMaterialList(), writerFactory, viewImageExporter.Cameras,
                                                   writerFactory.FilePath, rvtDocument.PathName))
                         {

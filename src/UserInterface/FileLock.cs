@@ -2,7 +2,7 @@ using System.IO;
 
 namespace UserInterface
 {
-    public static class BaseUnknown
+    public static class FileLock
     {
         /// <summary>
         /// True when the file can't be opened for exclusive reading and writing, for example while

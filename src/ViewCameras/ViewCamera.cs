@@ -12,7 +12,7 @@ namespace ViewCameras
     {
         public List<View3D> Views3D;
         public Object Context;
-        object numberCulture;
+        CultureInfo numberCulture;
         public Object Metadata;
 
         public List<BaseCamera> ChildCameras;
@@ -60,7 +60,7 @@ namespace ViewCameras
             // The invariant culture with a "." separator keeps the commas in the transform string
             // unambiguous.
             numberCulture = CultureInfo.InvariantCulture.Clone() as CultureInfo;
-            (numberCulture as CultureInfo).NumberFormat.NumberDecimalSeparator = ".";
+            numberCulture.NumberFormat.NumberDecimalSeparator = ".";
 
             try
             {
@@ -108,11 +108,11 @@ namespace ViewCameras
                         var disTo3d = centerFromView3D - cameraPosition;
                         Distance = Math.Round((float) Math.Sqrt(disTo3d.X * disTo3d.X + disTo3d.Y * disTo3d.Y + disTo3d.Z * disTo3d.Z), 3);
 
-                        // Despite the name this is the full angle: 2·atan((diag/2)/Distance). With
-                        // Distance = 3·diag that is 2·atan(1/6) ≈ 0.330 rad.
-                        var halfFov = (float) (2d * Math.Atan2(diag / 2, Distance));
+                        // The full angle, 2·atan((diag/2)/Distance). With Distance = 3·diag that is
+                        // 2·atan(1/6) ≈ 0.330 rad.
+                        var fov = (float) (2d * Math.Atan2(diag / 2, Distance));
                         // Radian-to-degree factor; 0.330 rad gives about 18.9°.
-                        var degreeFov = (float)(180d / Math.PI * halfFov);
+                        var degreeFov = (float)(180d / Math.PI * fov);
                         FieldOfView = degreeFov;
                     }
 
@@ -120,14 +120,14 @@ namespace ViewCameras
                     // Layout: left, up, forward, eye position, three values each rounded to 3
                     // decimals, between the |RCS| and |PCS| markers. Forward is the orientation's
                     // direction, even when the eye was moved above.
-                    TransformationForPdf = "|RCS| " + Math.Round(leftDirection.X, 3).ToString(numberCulture as CultureInfo) + "," +
-                    Math.Round(leftDirection.Y, 3).ToString(numberCulture as CultureInfo) + "," + Math.Round(leftDirection.Z, 3).ToString(numberCulture as CultureInfo) + "," +
+                    TransformationForPdf = "|RCS| " + Math.Round(leftDirection.X, 3).ToString(numberCulture) + "," +
+                    Math.Round(leftDirection.Y, 3).ToString(numberCulture) + "," + Math.Round(leftDirection.Z, 3).ToString(numberCulture) + "," +
 
-                    Math.Round(upDirection.X, 3).ToString(numberCulture as CultureInfo) + "," + Math.Round(upDirection.Y, 3).ToString(numberCulture as CultureInfo) + "," + Math.Round(upDirection.Z, 3).ToString(numberCulture as CultureInfo) + "," +
+                    Math.Round(upDirection.X, 3).ToString(numberCulture) + "," + Math.Round(upDirection.Y, 3).ToString(numberCulture) + "," + Math.Round(upDirection.Z, 3).ToString(numberCulture) + "," +
 
-                    Math.Round(viewDirection.X, 3).ToString(numberCulture as CultureInfo) + "," + Math.Round(viewDirection.Y, 3).ToString(numberCulture as CultureInfo) + "," + Math.Round(viewDirection.Z, 3).ToString(numberCulture as CultureInfo) + "," +
+                    Math.Round(viewDirection.X, 3).ToString(numberCulture) + "," + Math.Round(viewDirection.Y, 3).ToString(numberCulture) + "," + Math.Round(viewDirection.Z, 3).ToString(numberCulture) + "," +
 
-                    Math.Round(cameraPosition.X, 3).ToString(numberCulture as CultureInfo) + "," + Math.Round(cameraPosition.Y, 3).ToString(numberCulture as CultureInfo) + "," + Math.Round(cameraPosition.Z, 3).ToString(numberCulture as CultureInfo) +
+                    Math.Round(cameraPosition.X, 3).ToString(numberCulture) + "," + Math.Round(cameraPosition.Y, 3).ToString(numberCulture) + "," + Math.Round(cameraPosition.Z, 3).ToString(numberCulture) +
                     "|PCS|";
 
                     CameraPosition = new Point3D(cameraPosition.X, cameraPosition.Y, cameraPosition.Z);

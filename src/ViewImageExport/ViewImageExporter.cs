@@ -36,9 +36,9 @@ namespace ViewImageExport
         /// Returns the new temp folder path, or null when the folder cannot be created; export
         /// failures for single views are swallowed, so the folder may be empty.
         /// </summary>
-        public static string ExportViews(Object document)
+        public static string ExportViews(Document document)
         {
-            using(Transaction t = new Transaction((Document) document))
+            using(Transaction t = new Transaction(document))
             {
                 // Each image is named after this file and its view, inside the new folder.
                 string fileName = Path.ChangeExtension("View", ".png");
@@ -74,19 +74,17 @@ namespace ViewImageExport
                 IList<ElementId> viewIds = new List<ElementId>();
                 // 3D views are excluded because they become cameras instead of images.
                 List<View> views =
-                    new List<View>(from View v in new FilteredElementCollector((Document) document).OfClass(typeof(View))
+                    new List<View>(from View v in new FilteredElementCollector(document).OfClass(typeof(View))
                                    where v.CanBePrinted && !v.IsTemplate && !(v is View3D)
                                    select v);
 
-                ImageExportOptions options = new ImageExportOptions();
-                options.FilePath = filePath;
-                options.PixelSize = resolution;
-                options.FitDirection = FitDirectionType.Horizontal;
-                options.HLRandWFViewsFileType = ImageFileType.PNG;
-                options.ImageResolution = ImageResolution.DPI_600;
-                options.ShouldCreateWebSite = false;
-
-                ImageExportOptions exportOptions = options;
+                ImageExportOptions exportOptions = new ImageExportOptions();
+                exportOptions.FilePath = filePath;
+                exportOptions.PixelSize = resolution;
+                exportOptions.FitDirection = FitDirectionType.Horizontal;
+                exportOptions.HLRandWFViewsFileType = ImageFileType.PNG;
+                exportOptions.ImageResolution = ImageResolution.DPI_600;
+                exportOptions.ShouldCreateWebSite = false;
 
                 foreach (View view in views)
                 {
@@ -113,7 +111,7 @@ namespace ViewImageExport
 
                         try
                         {
-                            ((Document) document).ExportImage(exportOptions);
+                            document.ExportImage(exportOptions);
                         }
                         catch
                         {
