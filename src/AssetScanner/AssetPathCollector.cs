@@ -240,9 +240,9 @@ namespace AssetScanner
         }
 
         [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
-        public void CollectFromDocument(Autodesk.Revit.DB.Document a)
+        public void CollectFromDocument(Autodesk.Revit.DB.Document revitDocument)
         {
-            document = a;
+            document = revitDocument;
             CollectSearchPaths();
         }
 

@@ -11,21 +11,21 @@ namespace RegistryPathScanner
         /// texture leaves the record as it is.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void ReadTexturePath(MaterialData.MaterialRecord a, Autodesk.Revit.DB.Visual.Asset o)
+        public void ReadTexturePath(MaterialData.MaterialRecord record, Autodesk.Revit.DB.Visual.Asset asset)
         {
-            Autodesk.Revit.DB.Visual.Asset texture = FindTextureAsset(o);
+            Autodesk.Revit.DB.Visual.Asset texture = FindTextureAsset(asset);
             if (texture == null) return;
             Object bitmap = FindPropertyByName(texture, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap);
-            SetRecordTexturePath(a, ResolveTexturePath((String)GetStringValue(bitmap)));
+            SetRecordTexturePath(record, ResolveTexturePath((String)GetStringValue(bitmap)));
         }
 
         /// <summary>
         /// A texture asset is one that holds the bitmap path property.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private bool IsTextureAsset(Autodesk.Revit.DB.Visual.Asset a)
+        private bool IsTextureAsset(Autodesk.Revit.DB.Visual.Asset asset)
         {
-            return FindPropertyByName(a, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap) != null;
+            return FindPropertyByName(asset, Autodesk.Revit.DB.Visual.UnifiedBitmap.UnifiedbitmapBitmap) != null;
         }
     }
 }

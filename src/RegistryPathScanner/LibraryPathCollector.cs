@@ -24,14 +24,14 @@ namespace RegistryPathScanner
             // The list is rebuilt on every load, and each add below skips duplicates, so the same
             // folder never appears twice.
             libraryPaths = new System.Collections.Generic.List<String>();
-            String a = "";
+            String documentDirectory = "";
             // An unsaved model has an empty PathName, and the folder lookup can then throw. The
             // exception is swallowed so the registry scan below still runs; the folder is simply
             // absent from the list.
             try
             {
-                a = (String)GetParentDirectory(GetDocumentPath(document));
-                if (!libraryPaths.Contains(a)) libraryPaths.Add(a);
+                documentDirectory = (String)GetParentDirectory(GetDocumentPath(document));
+                if (!libraryPaths.Contains(documentDirectory)) libraryPaths.Add(documentDirectory);
             }
             catch (Exception) { }
 
@@ -84,15 +84,15 @@ namespace RegistryPathScanner
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Autodesk.Revit.DB.Visual.Asset FindTextureAsset(Autodesk.Revit.DB.Visual.AssetProperty a)
+        private Autodesk.Revit.DB.Visual.Asset FindTextureAsset(Autodesk.Revit.DB.Visual.AssetProperty property)
         {
-            if (GetPropertyType(a) == Autodesk.Revit.DB.Visual.AssetPropertyType.APT_Asset)
+            if (GetPropertyType(property) == Autodesk.Revit.DB.Visual.AssetPropertyType.APT_Asset)
             {
                 // A failure while walking a nested asset is swallowed, and the search falls
                 // through to the name filter and the connected properties.
                 try
                 {
-                    Autodesk.Revit.DB.Visual.Asset asset = a as Autodesk.Revit.DB.Visual.Asset;
+                    Autodesk.Revit.DB.Visual.Asset asset = property as Autodesk.Revit.DB.Visual.Asset;
                     if (IsTextureAsset(asset)) return asset;
                     for (int i = 0; i < GetPropertyCount(asset); i++)
                     {
@@ -105,40 +105,40 @@ namespace RegistryPathScanner
 
             // A property whose name contains any of these six strings, compared
             // case-insensitively, is not followed into its connected properties.
-            if (IndexOfText(GetPropertyName(a), LookupString(2290), StringComparison.OrdinalIgnoreCase) >= 0
-                || IndexOfText(GetPropertyName(a), LookupString(2302), StringComparison.OrdinalIgnoreCase) >= 0
-                || IndexOfText(GetPropertyName(a), LookupString(2320), StringComparison.OrdinalIgnoreCase) >= 0
-                || IndexOfText(GetPropertyName(a), LookupString(2336), StringComparison.OrdinalIgnoreCase) >= 0
-                || IndexOfText(GetPropertyName(a), LookupString(2354), StringComparison.OrdinalIgnoreCase) >= 0
-                || IndexOfText(GetPropertyName(a), LookupString(2366), StringComparison.OrdinalIgnoreCase) >= 0)
+            if (IndexOfText(GetPropertyName(property), LookupString(2290), StringComparison.OrdinalIgnoreCase) >= 0
+                || IndexOfText(GetPropertyName(property), LookupString(2302), StringComparison.OrdinalIgnoreCase) >= 0
+                || IndexOfText(GetPropertyName(property), LookupString(2320), StringComparison.OrdinalIgnoreCase) >= 0
+                || IndexOfText(GetPropertyName(property), LookupString(2336), StringComparison.OrdinalIgnoreCase) >= 0
+                || IndexOfText(GetPropertyName(property), LookupString(2354), StringComparison.OrdinalIgnoreCase) >= 0
+                || IndexOfText(GetPropertyName(property), LookupString(2366), StringComparison.OrdinalIgnoreCase) >= 0)
                 return null;
 
             // Connected properties are searched in index order and the first non-null result ends
             // the search.
-            for (int i = 0; i < GetConnectedPropertyCount(a); i++)
+            for (int i = 0; i < GetConnectedPropertyCount(property); i++)
             {
-                Autodesk.Revit.DB.Visual.Asset v = FindTextureAsset((Autodesk.Revit.DB.Visual.AssetProperty)GetConnectedPropertyAt(a, i));
+                Autodesk.Revit.DB.Visual.Asset v = FindTextureAsset((Autodesk.Revit.DB.Visual.AssetProperty)GetConnectedPropertyAt(property, i));
                 if (v != null) return v;
             }
             return null;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private String FindInLibraryPaths(String a)
+        private String FindInLibraryPaths(String fileName)
         {
             string result = "";
             // Folders are tried in insertion order and the first hit wins. Because the model's own
             // folder is added first, a texture beside the model shadows a same-named library
             // texture.
-            foreach (String folder in libraryPaths) { string candidate = (String)JoinThreeParts(folder, LookupString(2226), a); if (FileExists(candidate)) { result = candidate; break; } }
+            foreach (String folder in libraryPaths) { string candidate = (String)JoinThreeParts(folder, LookupString(2226), fileName); if (FileExists(candidate)) { result = candidate; break; } }
             return result;
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private String ResolveTexturePath(String a)
+        private String ResolveTexturePath(String reference)
         {
-            if (GetTextLength(a) == 0) return "";
-            string path = a;
+            if (GetTextLength(reference) == 0) return "";
+            string path = reference;
             // Anything from the first '|' on is dropped before any file lookup, so
             // "C:\tex\wood.png|0" becomes "C:\tex\wood.png".
             if (IndexOfChar(path, '|') >= 0) path = (String)RemoveFrom(path, IndexOfChar(path, '|'));
@@ -154,12 +154,12 @@ namespace RegistryPathScanner
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private Autodesk.Revit.DB.Visual.AssetProperty FindPropertyByName(Autodesk.Revit.DB.Visual.Asset a, String o)
+        private Autodesk.Revit.DB.Visual.AssetProperty FindPropertyByName(Autodesk.Revit.DB.Visual.Asset asset, String name)
         {
             int i = 0;
             // Names are compared with exact, case-sensitive equality and the first match is
             // returned. Null means no property has that name.
-            for (; i < GetPropertyCount(a); i++) { if (AreEqualText(GetPropertyName(GetPropertyAt(a, i)), o)) return (Autodesk.Revit.DB.Visual.AssetProperty)GetPropertyAt(a, i); }
+            for (; i < GetPropertyCount(asset); i++) { if (AreEqualText(GetPropertyName(GetPropertyAt(asset, i)), name)) return (Autodesk.Revit.DB.Visual.AssetProperty)GetPropertyAt(asset, i); }
             return null;
         }
 
@@ -167,7 +167,7 @@ namespace RegistryPathScanner
         /// The document must be stored before collecting, because the collection reads its path.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        public void LoadFromDocument(Autodesk.Revit.DB.Document a) { document = a; CollectLibraryPaths(); }
+        public void LoadFromDocument(Autodesk.Revit.DB.Document revitDocument) { document = revitDocument; CollectLibraryPaths(); }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static void ClearCollection(object a) { ((System.Collections.Generic.ICollection<string>)a).Clear(); }

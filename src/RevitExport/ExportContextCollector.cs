@@ -269,7 +269,7 @@ namespace RevitExport
                     Tuple<Document, ElementId> key = new Tuple<Document, ElementId>(documentStack.Peek(), node.MaterialId);
                     if (!materialCache.ContainsKey(key))
                     {
-                        record = CreateMaterialInfo(key);
+                        record = CreateMaterialRecord(key);
                         materialName = record.Description.Replace("#", "[dz]");
                         if (CommonSettings.getSettings.Texture && !string.IsNullOrEmpty(record.TexturePath))
                         {
@@ -334,7 +334,7 @@ namespace RevitExport
             }
         }
 
-        private MaterialRecord CreateMaterialInfo(Tuple<Document, ElementId> key)
+        private MaterialRecord CreateMaterialRecord(Tuple<Document, ElementId> key)
         {
             Document sourceDocument = key.Item1;
             ElementId materialId = key.Item2;
